@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Domain
+{
+    public class JsonBuildValues
+    {
+        public int bundleVersionCode;
+        public string bundleVersion;
+    }
+}

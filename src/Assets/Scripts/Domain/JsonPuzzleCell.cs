@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Domain
+{
+    public class JsonPuzzleCell
+    {
+        public float arrowAngle;
+    }
+}

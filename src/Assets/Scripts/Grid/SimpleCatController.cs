@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Grid
+{
+    public class SimpleCatController : CatController
+    {
+        
+    }
+}

@@ -1,0 +1,17 @@
+using MeldeFen.Match3.Code.Pool;
+using MeldeFen.Match3.Code.Token;
+using UnityEngine;
+
+namespace MeldeFen.Match3.Code.Mechanic.Node
+{
+	/// <summary>
+	/// Holds the countdown token and the timer tick sound.
+	/// </summary>
+	public class CountdownMechanicNode : MechanicNode<CountdownMechanicNode>
+	{
+		[PoolIt(Preload = 20)]
+		public AbstractToken Token;
+
+		public AudioClip TimerTick;
+	}
+}

@@ -1,0 +1,18 @@
+using MeldeFen.Match3.Code.Pool;
+using MeldeFen.Match3.Code.Token;
+using UnityEngine;
+
+namespace MeldeFen.Match3.Code.Mechanic.Node
+{
+    /// <summary>
+    /// Pools the tray piece and the tray bug sprite.
+    /// </summary>
+    public class TrayMechanicNode : MechanicNode<TrayMechanicNode>
+    {
+        [PoolIt]
+        public AbstractToken Token;
+        [PoolIt]
+        public Transform TrayBug;
+        
+    }
+}

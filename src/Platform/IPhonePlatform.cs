@@ -1,0 +1,13 @@
+using Assets.Scripts.Setup;
+using UnityEngine;
+
+namespace Platform 
+{
+	/// <summary>
+	/// Inherits every no-op default.
+	/// </summary>
+	public class IPhonePlatform : AbstractPlatform 
+	{
+
+	}
+} 

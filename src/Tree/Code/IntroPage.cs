@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Tree.Code
+{
+    public class IntroPage : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Items.Common;
+
+namespace View.M3.Items
+{
+    /// <summary>
+    /// Item list of TargetItemController entries.
+    /// </summary>
+    public class TargetItemsController : ItemsController<TargetItemController>
+    {
+    }
+}
