@@ -1,5 +1,4 @@
 using System.Linq.Expressions;
-using Assets.Scripts.Match3.Code.UI.Dialog;
 using Gamelogic.Extensions;
 
 /// <summary>

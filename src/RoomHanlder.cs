@@ -1,7 +1,6 @@
 using Assets.Scripts.Domain;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using Gamelogic.Extensions;
-using Nodes.Quests;
 using State;
 using Tree;
 using Tree.Code.Tasks;
@@ -9,11 +8,9 @@ using Tree.Nodes;
 using Tree.Tasks;
 using System;
 using System.Linq;
-using MenuField;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
-using Tree.Achievements;
 
 /// <summary>
 /// Sprites for one numbered room piece: the broken "Bad" version, the repaired "Good" version, and

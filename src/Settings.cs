@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.MeldeFen.DataProviders.Attributes;
 using Assets.Scripts.Domain;
 using Assets.Scripts.Grid;
 using MeldeFen.TK2DEasyBinding.MonoView;

@@ -4,7 +4,6 @@ using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using Assets.Scripts.View;
-using Assets.Scripts.Setup;
 using Assets.MeldeFen.Common.Utils;
 using Assets.Scripts.Domain;
 using Assets.SimpleAndroidNotifications;

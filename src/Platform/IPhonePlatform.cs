@@ -1,4 +1,3 @@
-using Assets.Scripts.Setup;
 using UnityEngine;
 
 namespace Platform 

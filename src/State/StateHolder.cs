@@ -10,7 +10,6 @@ using MeldeFen.TK2DEasyBinding.MonoView;
 using DG.Tweening;
 using Json;
 using UnityEngine;
-using UnityEngine.UI;
 using View.Challenge;
 using DependencyStatus = Firebase.DependencyStatus;
 using FirebaseApp = Firebase.FirebaseApp;

@@ -1,4 +1,3 @@
-using Assets.Scripts.GameLogic;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using Gamelogic.Extensions;
 using Tree.Code.Tasks;

@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts;
 using Assets.Scripts.Domain;
-using Assets.TK2DEasyBinding.Extensions;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using DG.Tweening;
 using DG.Tweening.Plugins.Options;

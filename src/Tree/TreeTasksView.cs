@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Domain;
-using Assets.Scripts.Domain.BlackJack;
-using Assets.Scripts.Domain.Room;
 using Fx;
 using Assets.Scripts.View;
 using MeldeFen.TK2DEasyBinding.MonoView;

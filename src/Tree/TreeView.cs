@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Assets.Scripts;
-using Assets.Scripts.ControllerHelper;
 using Assets.Scripts.Domain;
 using Assets.Scripts.View;
 using MeldeFen.TK2DEasyBinding;
@@ -27,7 +26,6 @@ using UnityEngine.Networking;
 using UnityEngine.Serialization;
 using Core;
 using Fx;
-using Spine;
 using Debug = UnityEngine.Debug;
 
 namespace Tree

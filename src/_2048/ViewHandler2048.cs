@@ -1,9 +1,6 @@
 using Analytics;
-using Assets.MeldeFen.Scripts.View;
 using Assets.Scripts.View;
-using MeldeFen.Match3.Controllers;
 using MeldeFen.TK2DEasyBinding.MonoView;
-using Common.Extensions;
 using Gamelogic.Extensions;
 using State;
 using Tree;

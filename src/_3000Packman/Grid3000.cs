@@ -1,6 +1,5 @@
 using Assets.MeldeFen.Common.Utils;
 using Assets.Scripts;
-using MeldeFen.Match3.Controllers;
 using MeldeFen.Match3.Utils;
 using DG.Tweening;
 using Gamelogic.Extensions;

@@ -1,5 +1,4 @@
 using Assets.Scripts;
-using Assets.Scripts.Controller;
 using Assets.Scripts.Domain;
 using Assets.Scripts.View;
 using MeldeFen.TK2DEasyBinding.MonoView;

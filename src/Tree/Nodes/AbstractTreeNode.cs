@@ -1,6 +1,4 @@
 using System;
-using Extensions;
-using Support;
 using UnityEngine;
 
 namespace Tree.Nodes {

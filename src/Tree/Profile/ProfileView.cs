@@ -3,7 +3,6 @@ using Items.Common;
 using UnityEngine;
 using Gamelogic.Extensions;
 using View;
-using common;
 using View.Challenge;
 
 namespace Tree.Profile {

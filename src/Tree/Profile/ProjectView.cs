@@ -5,7 +5,6 @@ using Gamelogic.Extensions;
 using TMPro;
 using Tree.Projects;
 using View;
-using common;
 using View.Challenge;
 
 namespace Tree.Profile {

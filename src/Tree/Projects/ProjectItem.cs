@@ -3,7 +3,6 @@ using Items.Common;
 using UnityEngine;
 using Gamelogic.Extensions;
 using TMPro;
-using Quests;
 
 namespace Tree.Projects {
   public class ProjectItem : ItemController {

@@ -3,10 +3,8 @@ using Items.Common;
 using UnityEngine;
 using System;
 using Gamelogic.Extensions;
-using Quests;
 using TMPro;
 using View;
-using common;
 using View.Challenge;
 
 namespace Tree.Projects {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using Gamelogic.Extensions;
-using Nodes.Quests;
 using Tree.Code.Tasks;
 using Tree.Nodes.Quests;
 using UnityEngine;

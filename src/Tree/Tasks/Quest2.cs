@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Nodes.Quests;
 using Tree.Code.Tasks;
 using Tree.Nodes.Quests;
 

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using MenuField;
-using Nodes.Quests;
 using Tree.Code.Tasks;
 using Tree.Nodes.Quests;
 

@@ -5,13 +5,9 @@ using Assets.Scripts;
 using DG.Tweening;
 using Gamelogic.Extensions;
 using I2.Loc;
-using Spine;
-using Spine.Unity;
 using State;
-using TimeSystem.Scripts;
 using Tree.Code.Tasks;
 using Tree.Nodes.Quests;
-using Tree.Nodes.Story;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

@@ -9,7 +9,6 @@ using Assets.Scripts.View.Handler;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using Gamelogic.Extensions;
-using Plugins.MeldeFen.Common.Extensions;
 using State;
 using UnityEngine;
 

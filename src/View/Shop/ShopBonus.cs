@@ -1,4 +1,3 @@
-using Assets.Scripts.Model;
 using Items.Common;
 
 namespace View.Shop

@@ -5,9 +5,7 @@ using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Pool;
 using DG.Tweening.Core;
 using Gamelogic.Extensions;
-using JsonFx.Json;
 using TMPro;
-using UnityEngine.UI;
 
 namespace Assets.MeldeFen.Match3 {
   public static class FxUtils {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Ui;
 using Assets.Scripts.Utils;
 using MeldeFen;
 using MeldeFen.Match3;
@@ -9,14 +8,12 @@ using MeldeFen.Match3.Code;
 using MeldeFen.Match3.Code.Mechanic.IntMechanic;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Mechanic.Token;
-using MeldeFen.Match3.Code.Teleporter;
 using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Token;
 using DG.Tweening;
 using Gamelogic.Extensions;
 using Gamelogic.Extensions.Algorithms;
 using Gamelogic.Grids;
-using Match3.Code.Ui;
 using UnityEngine;
 
 #pragma warning disable 169

@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.State;
 
 namespace Assets.Scripts.Domain
 {

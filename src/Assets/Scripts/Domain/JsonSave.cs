@@ -10,7 +10,6 @@ using Platform.SavedGame;
 using UnityEngine;
 using View.Challenge;
 using State;
-using Asyncs;
 using Tree;
 using Assets.Scripts.View;
 using Assets.Scripts.View.Attribute;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Scripts.Domain;
-using Assets.Scripts.Oracle;
 using Gamelogic.Grids;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Assets.Scripts.UI;
 using DG.Tweening;
 using Fx;
 using Gamelogic.Extensions;

@@ -19,7 +19,6 @@ using MeldeFen.Match3.Token;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using Gamelogic.Extensions;
 using Gamelogic.Grids;
-using Plugins.MeldeFen.Common.Extensions;
 using State;
 using UnityEngine.Purchasing;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Linq.Expressions;
 using Assets.Scripts.Domain;
-using Assets.Scripts.Sounds;
 using Assets.Scripts.View.Attribute;
-using Assets.Scripts.View.HandlersImplementation;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using Fx;
 using Gamelogic.Extensions;

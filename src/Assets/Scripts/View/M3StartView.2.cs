@@ -13,7 +13,6 @@ using Assets.Scripts.View.Attribute;
 using DG.Tweening;
 using Gamelogic.Extensions;
 using Gamelogic.Extensions.Algorithms;
-using JsonFx.Json;
 using Analytics;
 using Fx;
 using State;

@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using System.Collections.Generic;
 using System;
 using DG.Tweening;
-using Assets.Scripts.UI;
 using Gamelogic.Extensions;
 using Assets.Scripts.View.Handler;
 using State;

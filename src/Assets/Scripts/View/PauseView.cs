@@ -1,6 +1,5 @@
 using System;
 using System.Linq.Expressions;
-using Assets.Scripts.Common;
 using Assets.Scripts.View.Attribute;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using DG.Tweening;

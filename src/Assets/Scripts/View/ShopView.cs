@@ -1,7 +1,6 @@
 using MeldeFen.TK2DEasyBinding.MonoView;
 using UnityEngine;
 using View;
-using View.Meta;
 using View.Shop;
 using Object = UnityEngine.Object;
 using Toggle = Assets.Scripts.Scene.Toggle;

@@ -7,7 +7,6 @@ using Assets.Scripts.View.Handler;
 using Assets.TK2DEasyBinding.Bindings;
 using Assets.TK2DEasyBinding.Core;
 using State;
-using Utils;
 using View.Shop;
 using View.MonoView;
 using Analytics;

@@ -5,7 +5,6 @@ using Assets.MeldeFen.Common.Utils;
 using Assets.Scripts.Ads;
 using Assets.Scripts.LevelsView;
 using Assets.Scripts.View.Attribute;
-using Assets.Scripts.View.Path;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using DG.Tweening;
 using Fx;

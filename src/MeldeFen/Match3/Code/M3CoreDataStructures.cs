@@ -26,7 +26,6 @@ using DG.Tweening;
 using Gamelogic.Extensions;
 using Gamelogic.Extensions.Algorithms;
 using Gamelogic.Grids;
-using JsonFx.Json;
 using UnityEngine;
 using Loader = MeldeFen.Match3.Code.Loader.Loader;
 using Object = UnityEngine.Object;

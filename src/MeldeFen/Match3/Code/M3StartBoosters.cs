@@ -3,7 +3,6 @@ using Assets.MeldeFen.Match3;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Mechanic.Token;
 using MeldeFen.Match3.Code.Token;
-using MeldeFen.Match3.Code.Token.DynamicItems;
 using MeldeFen.Match3.Token;
 using DG.Tweening;
 using Gamelogic.Extensions;

@@ -1,15 +1,11 @@
-using Code.Control;
 using MeldeFen.Match3.Code.Control;
 using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Code.Core;
 using MeldeFen.Match3.Mechanic.Token;
 using DG.Tweening;
 using Gamelogic.Grids;
-using MoreMountains.NiceVibrations;
 using UnityEngine;
 using Assets.MeldeFen.Match3;
-using Assets.MeldeFen.Match3.Scripts;
-using Match3.Code.Control;
 
 namespace MeldeFen.Match3.Token {
 	/// <summary>

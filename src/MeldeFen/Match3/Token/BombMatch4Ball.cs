@@ -1,4 +1,3 @@
-using Code.Control;
 using MeldeFen.Match3.Code.Control;
 using MeldeFen.Match3.Code.Core;
 using MeldeFen.Match3.Code.Token;

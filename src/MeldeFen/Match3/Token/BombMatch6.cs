@@ -1,7 +1,6 @@
 using MeldeFen.Match3.Code.Core;
 using MeldeFen.Match3.Mechanic.Token;
 using DG.Tweening;
-using MoreMountains.NiceVibrations;
 using UnityEngine;
 using Gamelogic.Grids;
 using Assets.MeldeFen.Match3;

@@ -9,7 +9,6 @@ using Vector3 = UnityEngine.Vector3;
 using Gamelogic.Grids;
 using Random = UnityEngine.Random;
 using JetBrains.Annotations;
-using MeldeFen.Match3.Code.Token.DynamicItems;
 
 namespace MeldeFen.Match3.Code.Mechanic {
     public abstract class AbstractCellMechanic : AbstractMechanic{

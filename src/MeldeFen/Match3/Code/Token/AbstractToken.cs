@@ -5,7 +5,6 @@ using Assets;
 using Assets.MeldeFen.Match3;
 using Assets.Scripts;
 using Assets.Scripts.Json;
-using MeldeFen.Match3.Code.Extensions;
 using MeldeFen.Match3.Code.Json;
 using MeldeFen.Match3.Code.Mechanic;
 using MeldeFen.Match3.Code.Mechanic.Node;

@@ -4,7 +4,6 @@ using System.Linq;
 using Assets.MeldeFen.Match3;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Mechanic.Token;
-using MeldeFen.Match3.Code.Mechanic.Token.Locked;
 using MeldeFen.Match3.Core;
 using MeldeFen.Match3.Mechanic.Token;
 using MeldeFen.Match3.Token;

@@ -1,8 +1,6 @@
 using Assets.MeldeFen.Match3;
-using Assets.MeldeFen.Tutorials;
 using MeldeFen.Match3.Code.Mechanic.Token;
 using MeldeFen.Match3.Code.Mechanic.Node;
-using MeldeFen.Match3.Code.UI;
 using MeldeFen.Match3.Code.Utils;
 using MeldeFen.Match3.Mechanic.Token;
 using MeldeFen.Match3.Token;

@@ -1,6 +1,5 @@
 using Assets.Scripts.Json;
 using MeldeFen.Match3.Code.Token;
-using DResolvable;
 using UnityEngine;
 
 namespace MeldeFen.Match3.Code.Mechanic.IntMechanic

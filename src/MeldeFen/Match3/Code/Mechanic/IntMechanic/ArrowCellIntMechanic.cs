@@ -1,14 +1,10 @@
 using Assets.Scripts.Json;
-using MeldeFen.Match3.Code.AbstractStates;
-using MeldeFen.Match3.Code.API;
 using MeldeFen.Match3.Code.Mechanic.Behaviour;
 using MeldeFen.Match3.Code.Mechanic.Borders;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Mechanic.Token;
 using MeldeFen.Match3.Token;
-using DResolvable;
-using DResolvable.Abstract;
 using Gamelogic.Extensions;
 using Gamelogic.Grids;
 using UnityEngine;

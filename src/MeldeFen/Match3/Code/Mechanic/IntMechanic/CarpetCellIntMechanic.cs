@@ -3,7 +3,6 @@ using MeldeFen.Match3.Code.Json;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Mechanic.Token;
-using DResolvable;
 using UnityEngine;
 
 namespace MeldeFen.Match3.Code.Mechanic.IntMechanic

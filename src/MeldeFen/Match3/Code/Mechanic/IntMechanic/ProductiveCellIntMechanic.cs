@@ -1,5 +1,3 @@
-using Assets.MeldeFen.Match3.IntMechanic;
-using Assets.MeldeFen.Match3.Token;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Token;
 using Gamelogic.Extensions;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.MeldeFen.Match3;
-using Assets.MeldeFen.Match3.IntMechanic;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Mechanic.Token.ColoredRockets;

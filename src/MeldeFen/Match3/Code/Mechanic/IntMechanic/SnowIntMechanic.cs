@@ -1,4 +1,3 @@
-using Assets.MeldeFen.Match3.IntMechanic;
 using MeldeFen.Match3.Code.Mechanic.Borders;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Mechanic.Token;

@@ -1,5 +1,4 @@
 using Assets.MeldeFen.Match3;
-using Assets.MeldeFen.Match3.IntMechanic;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Token;
 using Gamelogic.Extensions;

@@ -10,9 +10,7 @@ using MeldeFen.Match3.Token;
 using DG.Tweening;
 using Gamelogic.Extensions;
 using Gamelogic.Grids;
-using Lean;
 using UnityEngine;
-using UnityEngine.UI;
 using TMPro;
 
 namespace MeldeFen.Match3.Code.Mechanic.IntMechanic

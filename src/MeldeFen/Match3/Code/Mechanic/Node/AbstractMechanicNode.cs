@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using MeldeFen.Match3.Code.Mechanic;
 using Gamelogic.Extensions;
-using JsonFx.Json;
 
 namespace MeldeFen.Match3.Code.Mechanic.Node
 {

@@ -9,7 +9,6 @@ using MeldeFen.Match3.Code.Token;
 using Gamelogic.Extensions;
 using Gamelogic.Extensions.Algorithms;
 using Gamelogic.Grids;
-using JsonFx.Json;
 using UnityEngine;
 
 namespace MeldeFen.Match3.Code.Mechanic.Node

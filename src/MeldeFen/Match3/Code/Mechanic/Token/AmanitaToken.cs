@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.MeldeFen.Match3;
-using Assets.MeldeFen.Match3.Scripts;
 using Assets.Scripts.Json;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Token;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.MeldeFen.Match3;
-using Assets.MeldeFen.Match3.Scripts;
 using MeldeFen.Match3.Code.Mechanic.IntMechanic;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Token;

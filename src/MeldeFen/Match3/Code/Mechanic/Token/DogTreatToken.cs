@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Assets.MeldeFen.Match3;
-using Assets.MeldeFen.Match3.Code.Json;
 using Assets.Scripts.Json;
 using MeldeFen.Match3.Code.Json;
-using JsonFx.Serialization;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Code.Utils;
@@ -13,13 +11,8 @@ using Gamelogic.Grids;
 using UnityEngine;
 using DG.Tweening;
 using Random = UnityEngine.Random;
-using Assets.MeldeFen.Framework;
-using Assets.MeldeFen.Match3.Code;
-using MeldeFen.Match3.Code.Mechanic.EditorScripts;
-using MeldeFen.Match3.Code.UI;
 using MeldeFen.Match3.Mechanic.Token;
 using MeldeFen.Match3.Token;
-using Assets.MeldeFen.Match3.Code.Tutorial;
 
 namespace MeldeFen.Match3.Code.Mechanic.Token
 {

@@ -1,16 +1,12 @@
 using Assets.MeldeFen.Match3;
 using Assets.Scripts.Json;
-using MeldeFen.Match3.Code.Common;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Token;
-using MeldeFen.Match3.Mechanic.Common.Coroutine;
 using MeldeFen.Match3.Mechanic.Token;
 using MeldeFen.Match3.Token;
-using MeldeFen.MatchThree.Code.Common;
 using DG.Tweening;
 using Gamelogic.Extensions;
 using Gamelogic.Extensions.Algorithms;
-using JsonFx.Json;
 using UnityEngine;
 
 namespace MeldeFen.Match3.Code.Mechanic.Token

@@ -1,7 +1,6 @@
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Token;
-using MeldeFen.MatchThree.Code.Common;
 using Gamelogic.Grids;
 
 namespace MeldeFen.Match3.Code.Mechanic.Token

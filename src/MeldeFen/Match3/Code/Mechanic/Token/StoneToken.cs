@@ -1,4 +1,3 @@
-using MeldeFen.Match3.Code.Common;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Mechanic.Token;
