@@ -1,7 +1,6 @@
 using Assets.Scripts;
 using DG.Tweening;
 using Items.Common;
-using tk2dRuntime.TileMap;
 using TMPro;
 using UnityEngine;
 using View.M3.DLS;
