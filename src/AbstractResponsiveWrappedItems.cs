@@ -1,4 +1,5 @@
 using System.Linq.Expressions;
+using Assets.MeldeFen.Match3.Bindings;
 using Assets.TK2DEasyBinding.Bindings;
 using MeldeFen.Match3.Token;
 using Gamelogic.Extensions;

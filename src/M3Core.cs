@@ -538,7 +538,7 @@ public class M3Core : Singleton<M3Core>
         }
         else
         {
-            Control.RemoveMatchesBy3(allowDiag: true);
+            Control.RemoveMatchesBy3(keepFixedColors: true);
             Control.EnsureMoveAvailable();
             Control.SetUpWaitingForShake();
         }
@@ -622,7 +622,7 @@ public class M3Core : Singleton<M3Core>
                 && cells[token.Point]["FixedColorCell"] <= 0
                 && token["Dirt"] <= 0)
             {
-                token.InitColor();
+                token.InitColor(null);
             }
         }
     }
@@ -643,7 +643,7 @@ public class M3Core : Singleton<M3Core>
     {
         foreach (var token in tokens.Values)
         {
-            token.OnVisualPositionChangedEvent(isIn: true);
+            token.OnVisualPositionChangedEvent(isUpdateSelf: true);
         }
     }
 
@@ -1023,7 +1023,7 @@ public class M3Core : Singleton<M3Core>
                 points = victims,
                 tokens = Lock(GetBombReadyTokensByPoints(victims)),
                 affectNeighbours = false,
-                delay = Control.GetDelayToToken(host, collateralBomb),
+                delay = Control.GetDelayToToken(host, collateralBomb, null),
                 multiplier = popContext.multiplier,
                 atk = popContext.atk
             }));
@@ -2192,7 +2192,7 @@ public class M3Core : Singleton<M3Core>
                 }
             }
 
-            Control.RemoveMatchesBy3(allowDiag: false);
+            Control.RemoveMatchesBy3(keepFixedColors: false);
             if (Control.IsGoodBoard())
             {
                 matchWas3 = true;

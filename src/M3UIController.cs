@@ -6,6 +6,7 @@ using Assets.MeldeFen.Match3;
 using Assets.Scripts.Json;
 using Assets.TK2DEasyBinding.Bindings;
 using Assets.TK2DEasyBinding.Core;
+using MeldeFen.Match3;
 using MeldeFen.Match3.Code;
 using MeldeFen.Match3.Code.Control;
 using MeldeFen.Match3.Code.Json;
@@ -23,13 +24,11 @@ using MeldeFen.Match3.Mechanic.Token;
 using MeldeFen.Match3.Token;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using DG.Tweening;
-using DG.Tweening.Core.Enums;
-using DG.Tweening.Plugins.Core.PathCore;
-using DG.Tweening.Plugins.Options;
 using Gamelogic.Extensions;
 using Gamelogic.Grids;
 using TMPro;
 using UnityEngine;
+using tk2dRuntime;
 
 // ReSharper disable once CheckNamespace
 
@@ -586,7 +585,7 @@ public class M3UIController : Singleton<M3UIController>, IM3UIController
 		{"BombMatch5", "Бомба 2"}
 	};
 
-	public static void SetPrettyPicture(GameObject item, GameObject prefab, float scale)
+	public static void SetPrettyPicture(GameObject item, GameObject prefab, float scale = 0.6f)
 	{
 		if (prefab == null)
 		{

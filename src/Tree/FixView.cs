@@ -1,9 +1,9 @@
 using System;
 using Assets.Scripts;
 using Assets.Scripts.Domain;
+using Assets.TK2DEasyBinding.Extensions;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using DG.Tweening;
-using DG.Tweening.Plugins.Options;
 using Gamelogic.Extensions;
 using State;
 using Tree.Code;
@@ -113,7 +113,7 @@ namespace Tree
             seq2.OnKill(() =>
             {
                 TreeView.Unlock(_desc);
-                _desc.EnableGoodSprites();
+                _desc.EnableGoodSprites(true);
 
                 TryActivateNewFloor();
             });
@@ -223,7 +223,7 @@ namespace Tree
             print($"{subj.GetSourcePixelSize()}: {clampedScale}");
             subj.DOScale(Vector3.one * clampedScale, 2f);
             // Objects tagged StaticObj keep their x position; all others slide to x = 0.
-            float posX = subj.CompareTag(nameof(StaticObj))
+            float posX = subj.CompareTag("StaticObj")
                 ? subj.transform.position.x
                 : 0;
             subj.transform

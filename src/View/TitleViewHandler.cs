@@ -273,7 +273,7 @@ namespace View {
                 }
                 else
                 {
-                    this.print("no cached DLC " + dlcId);
+                    print("no cached DLC " + dlcId);
                     TreeView.ShowNewDataMessage(dlcId, null);
                 }
             }

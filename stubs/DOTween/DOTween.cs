@@ -288,20 +288,5 @@ namespace DG.Tweening
     }
 }
 
-namespace DG.Tweening.Core.Enums
-{
-    /// <summary>Present so the namespace imported by src resolves.</summary>
-    public enum UpdateMode { Update }
-}
 
-namespace DG.Tweening.Plugins.Options
-{
-    /// <summary>Present so the namespace imported by src resolves.</summary>
-    public struct VectorOptions { }
-}
 
-namespace DG.Tweening.Plugins.Core.PathCore
-{
-    /// <summary>Present so the namespace imported by src resolves.</summary>
-    public class Path { }
-}

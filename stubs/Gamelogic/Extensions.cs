@@ -106,6 +106,9 @@ namespace Gamelogic.Extensions.Algorithms
             foreach (var item in items) collection.Add(item);
         }
 
+        /// <summary>Keeps only the items that match the predicate.</summary>
+        public static void RemoveAllBut<T>(this List<T> list, Predicate<T> predicate) { list.RemoveAll(item => !predicate(item)); }
+
         public static T RandomItem<T>(this IEnumerable<T> source)
         {
             var list = source as IList<T> ?? source.ToList();

@@ -218,8 +218,3 @@ namespace Gamelogic.Grids
     }
 }
 
-namespace Gamelogic.Grids.Extras
-{
-    // Imported by src (MeldeFen/Match3/CellController.cs) without using any of its members.
-    internal static class Namespace { }
-}

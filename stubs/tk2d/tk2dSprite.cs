@@ -6,6 +6,8 @@ using UnityEngine;
 public class tk2dSpriteDefinition
 {
     public string name;
+    // Centre and size of the source image in pixels; the art is absent, so a blank 100x100 placeholder.
+    public Vector3[] untrimmedBoundsData = { Vector3.zero, new Vector3(100f, 100f, 0f) };
 }
 
 public class tk2dSpriteCollectionData : MonoBehaviour
@@ -30,8 +32,10 @@ public class tk2dSpriteCollectionData : MonoBehaviour
     internal bool IsValidSpriteId(int id) => id >= 0 && id < spriteDefinitions.Length;
 }
 
-public abstract class tk2dBaseSprite : MonoBehaviour
+public abstract class tk2dBaseSprite : MonoBehaviour, tk2dRuntime.ISpriteCollectionForceBuild
 {
+    public bool UsesSpriteCollection(tk2dSpriteCollectionData spriteCollection) => collection == spriteCollection;
+    public void ForceBuild() { }
     tk2dSpriteCollectionData collection;
     int _spriteId;
     Color _color = Color.white;

@@ -1,8 +1,10 @@
 // Stand-in for 2D Toolkit's tk2dTextMesh: keeps its text, colours and scale.
 using UnityEngine;
 
-public class tk2dTextMesh : MonoBehaviour
+public class tk2dTextMesh : MonoBehaviour, tk2dRuntime.ISpriteCollectionForceBuild
 {
+    public bool UsesSpriteCollection(tk2dSpriteCollectionData spriteCollection) => false;
+    public void ForceBuild() { }
     string _text = "";
     Color _color = Color.white;
     Color _color2 = Color.white;

@@ -14,7 +14,6 @@ using Fx;
 using tk2dRuntime;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Settings = State.Settings;
 using TMPro;
 using Views_Settings = View.SettingsView;
 
@@ -242,7 +241,7 @@ namespace Assets.Scripts
             return null;
         }
 
-        public static void FadeTransformNow(Transform win, float endValue)
+        public static void FadeTransformNow(this Transform win, float endValue)
         {
             tk2dBaseSprite[] sprites = win.GetComponentsInChildren<tk2dBaseSprite>(); 
             foreach (var sprite in sprites)
@@ -257,7 +256,7 @@ namespace Assets.Scripts
             }
         }
         
-        public static Tween Fade(tk2dRuntime.ISpriteCollectionForceBuild obj, float endValue, float duration = 0.6f, float delay = 0.7f)
+        public static Tween Fade(this tk2dRuntime.ISpriteCollectionForceBuild obj, float endValue, float duration = 0.6f, float delay = 0.7f)
         {
             if (obj == null)
             {
@@ -293,7 +292,7 @@ namespace Assets.Scripts
             return null;
         }
 
-        public static Tween Fade(TextMeshPro obj, float endValue, float duration = 0.6f, float delay = 0.7f)
+        public static Tween Fade(this TextMeshPro obj, float endValue, float duration = 0.6f, float delay = 0.7f)
         {
             if (obj == null)
             {
@@ -315,7 +314,7 @@ namespace Assets.Scripts
             return null;
         }
 
-        public static void SetAlpha(tk2dRuntime.ISpriteCollectionForceBuild obj, float value)
+        public static void SetAlpha(this tk2dRuntime.ISpriteCollectionForceBuild obj, float value)
         {
             if (obj == null)
             {
@@ -346,7 +345,7 @@ namespace Assets.Scripts
                 textMesh.color2 = color2;
             } 
         }
-        public static void SetAlpha(TextMeshPro obj, float value)
+        public static void SetAlpha(this TextMeshPro obj, float value)
         {
             if (obj == null)
             {
@@ -469,7 +468,7 @@ namespace Assets.Scripts
         }
 
 
-        public static void ShowFloatingText(string text, Vector3 initPos, string prefabName)
+        public static void ShowFloatingText(string text, Vector3 initPos, string prefabName = "FloatingText")
         {
             PathologicalGames.SpawnPool pool = AbstractHolder<SharedPool>.Instance.Pool;
             var tr = pool.Spawn(prefabName);
@@ -562,7 +561,7 @@ namespace Assets.Scripts
         public const string IabKey = "YOUR_GOOGLE_PLAY_LICENSE_KEY";
 
         public static Sequence ShowCloseAnimation(List<View.AnimationBundle> animationBundles, Action closeCallback,
-            float duration)
+            float duration = 0.45f)
         {
             Sequence seq = DOTween.Sequence();
             
@@ -647,7 +646,7 @@ namespace Assets.Scripts
             return tr.DOScale(initScale, 0.8f).SetEase(Ease.OutBounce);
         }
 
-        public static Sequence FancyFadeUp(Transform tr, float delay, float duration)
+        public static Sequence FancyFadeUp(this Transform tr, float delay = 0f, float duration = 1f)
         {
             var fadeIn = new View.FadeInAnimationBundle
             {

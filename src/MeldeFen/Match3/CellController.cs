@@ -15,7 +15,6 @@ using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Token;
 using DG.Tweening;
 using Gamelogic.Grids;
-using Gamelogic.Grids.Extras;
 using UnityEngine;
 
 namespace MeldeFen.Match3

@@ -57,7 +57,7 @@ namespace View.M3 {
         }
 
         public static void SpendByKey(string key) {
-            var save = MonoView.AbstractLazySingleton<StateHolder>.Instance.Save;
+            var save = global::MeldeFen.TK2DEasyBinding.MonoView.AbstractLazySingleton<StateHolder>.Instance.Save;
             var boosters = save.Boosters;
             // The clamp keeps stock at zero or above. An absent key throws here rather than
             // defaulting to zero.
@@ -67,7 +67,7 @@ namespace View.M3 {
             // 33.
             save.IncSpentHints(Singleton<M3Core>.Instance.GetLevelNumber(),
                 (int)Math.Round(boosterValue.Price / (float) boosterValue.Amount));
-            MonoView.AbstractLazySingleton<StateHolder> .Instance.SaveGame();
+            global::MeldeFen.TK2DEasyBinding.MonoView.AbstractLazySingleton<StateHolder> .Instance.SaveGame();
         }
 
         protected override Expression<Func<object>> PathExpression {
@@ -85,7 +85,7 @@ namespace View.M3 {
         private static int GetValue(string key) {
             int value;
             // A missing key leaves value at zero, so it reads as out of stock.
-            MonoView.AbstractLazySingleton<StateHolder>.Instance.Save.Boosters.TryGetValue(
+            global::MeldeFen.TK2DEasyBinding.MonoView.AbstractLazySingleton<StateHolder>.Instance.Save.Boosters.TryGetValue(
                 key, out value);
             return value;
         }

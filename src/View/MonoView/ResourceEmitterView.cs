@@ -22,14 +22,14 @@ namespace View.MonoView
         /// Icons fly from this item's resource sprite to the same resource's sprite in the shop
         /// view. Both need a "Resources/&lt;resource&gt;/Sprite" child.
         /// </summary>
-        public void EmitResources(tk2dItemBinding b, string resource, int amount, bool isSoundOff, Action callback)
+        public void EmitResources(tk2dItemBinding b, string resource, int amount, bool isSoundOff = false, Action callback = null)
         {
             EmitResources(b.GameObject.transform.Find("Resources/" + resource + "/Sprite").position,
                 Assets.Scripts.View.Attribute.Views.Get<Assets.Scripts.View.ShopViewHandler>().gameObject.transform.Find("Resources/" + resource + "/Sprite").position,
                 resource, amount, isSoundOff, true, callback);
         }
 
-        public void EmitResources(Vector3 initPos, Vector3 targetPosition, string resource, int amount, bool isSoundOff, bool isInShopView, Action callback)
+        public void EmitResources(Vector3 initPos, Vector3 targetPosition, string resource, int amount, bool isSoundOff = false, bool isInShopView = false, Action callback = null)
         {
             var map = new Dictionary<string, tk2dBaseSprite>
             {
@@ -135,8 +135,7 @@ namespace View.MonoView
                 seq.Join(seqCell);
             }
 
-            // callback is invoked without a null check.
-            seq.OnComplete(() => { callback(); });
+            seq.OnComplete(() => { callback?.Invoke(); });
         }
     }
 }

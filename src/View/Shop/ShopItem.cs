@@ -218,7 +218,7 @@ namespace View.Shop
                 // prefab itself stays to be acquired.
                 var fx = Instantiate(product);
                 fx.transform.SetLocalZ(-55);
-                Constants.FancyFadeUp(fx.transform, duration: 2, scaleUp: 1)
+                Constants.FancyFadeUp(fx.transform, duration: 2)
                     .OnKill(() => Destroy(fx.gameObject));
                 print("acquire " + product);
                 product.Acquire();

@@ -6,7 +6,6 @@ using Assets.Scripts.Domain;
 using Assets.Scripts.Fx;
 using Assets.Scripts.Input;
 using Assets.Scripts.Nodes;
-using Assets.Scripts.State;
 using Assets.Scripts.Undo;
 using Gamelogic.Extensions;
 using Gamelogic.Grids;

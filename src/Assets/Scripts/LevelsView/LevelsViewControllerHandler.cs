@@ -54,7 +54,7 @@ namespace Assets.Scripts.LevelsView
 			AbstractLazySingleton<State.StateHolder>.Instance.HopoverLevelNumber = levelNumber;
 			AbstractLazySingleton<State.StateHolder>.Instance.HopoverTexture = levelsSprite.texture;
 			AbstractLazySingleton<State.StateHolder>.Instance.HopoverSounscape = AbstractMonoView<Scripts.View.LevelsViewHandler>.Instance.Soundscapes[_currentPage];
-			Fx.Fader.Instance.LoadScene("HopoverScene");
+			global::Fx.Fader.Instance.LoadScene("HopoverScene");
 		}
 
 		private void DrawStarsOnLevels(int pack, int number, Transform parentTr, int solutionsOnLevel, bool convertToCrown = true, bool incStars = false)
@@ -173,11 +173,11 @@ namespace Assets.Scripts.LevelsView
 			for (int i = 0; i < 20; i++)
 			{
 				Assets.TK2DEasyBinding.Bindings.tk2dItemBinding itemBinding = itemsBinding.ItemBindings[i];
-				Scripts.LevelsView.LevelItemView levelItemView = itemBinding.Item as Scripts.LevelsView.LevelItemView;
+				global::LevelItemView levelItemView = itemBinding.Item as global::LevelItemView;
 				var levelNumber = i + 1;
 				bool isLocked = !IsLevelOpen(pageNumber, levelNumber);
 				levelItemView.IsLocked = isLocked;
-				global::Assets.TK2DEasyBinding.Core.EasyBinding.SetItem<Scripts.LevelsView.LevelItemView>(itemBinding, levelItemView);
+				global::Assets.TK2DEasyBinding.Core.EasyBinding.SetItem<global::LevelItemView>(itemBinding, levelItemView);
 				Transform ticks = itemBinding.GameObject.transform.Find("Body/Ticks");
 				SpawnPool pool = PoolManager.Pools["CommonPool"];
 				foreach (Transform tick in ticks)

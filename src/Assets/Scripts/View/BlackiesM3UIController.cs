@@ -5,7 +5,6 @@ using Assets.MeldeFen.Match3;
 using Assets.Scripts.Domain;
 using Assets.Scripts.View;
 using Assets.Scripts.View.Attribute;
-using Assets.Scripts.View.BoardStarView;
 using Assets.Scripts.View.VictoryViewBehaviour;
 using Assets.TK2DEasyBinding.Core;
 using DG.Tweening;
@@ -435,7 +434,7 @@ namespace Assets.Scripts.View
                     target,
                 "Hints",
                 hintsAmount,
-                onComplete: () =>
+                callback: () =>
                 {
                     Singleton<M3Core>.Instance.UIController.OnWin();
                     // The label is set after the particles arrive so the number changes when they
@@ -454,8 +453,8 @@ namespace Assets.Scripts.View
                 startPos, 
                 piggyBankController._initPos + Vector3.back, 
                 amount, 
-                onComplete:finalCallback,
-                onEachReach:() =>
+                callback:finalCallback,
+                innerCallback:() =>
                 {
                     ++piggyBankController.Value;
                    

@@ -5,9 +5,7 @@ using Analytics;
 using Assets.MeldeFen.Common.Utils;
 using Assets.MeldeFen.Match3;
 using Assets.Scripts.Ads;
-using Assets.Scripts.Form;
 using Assets.Scripts.Json;
-using Assets.Scripts.Json.BoosterMachine;
 using Assets.Scripts.View.Attribute;
 using Assets.Scripts.View.Handler;
 using Assets.Scripts.View.Pickaxe;
@@ -18,7 +16,6 @@ using DG.Tweening;
 using Gamelogic.Extensions;
 using State;
 using UnityEngine;
-using View.BoostersMachine;
 using View.M3;
 using View.PauseViewBahaviour;
 

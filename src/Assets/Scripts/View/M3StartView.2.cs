@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using MeldeFen.Match3.Code;
 using MeldeFen.TK2DEasyBinding.MonoView;
-using MeldeFen.TK2DEasyBinding.Util;
 using Assets.MeldeFen.Match3;
 using Assets.Scripts.Ads;
 using Assets.Scripts.Domain;
@@ -480,7 +479,7 @@ namespace Assets.Scripts.View
                 save.currentOffer = newOffer;
                 AbstractLazySingleton<StateHolder>.Instance.SaveGame();
                 AbstractLazySingleton<StateHolder>.Instance.Offer = newOffer;
-                AbstractLazySingleton<StateHolder>.Instance.Notifications.Add("offer");
+                AbstractLazySingleton<StateHolder>.Instance.Notifications["offer"] = true;
 
             }
         }

@@ -30,7 +30,7 @@ namespace Assets.Scripts.View
             // does nothing.
             UnbindAll();
             // M3Core is cleared only once the fader switches scenes, not immediately.
-            Fx.Fader.Instance.LoadScene("TreeScene", Singleton<M3Core>.Instance.Clear);
+            global::Fx.Fader.Instance.LoadScene("TreeScene", Singleton<M3Core>.Instance.Clear);
             return true;
         }
 

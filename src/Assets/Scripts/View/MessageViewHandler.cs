@@ -80,7 +80,7 @@ namespace Assets.Scripts.View
             get { return 2; }
         }
 
-        public void Open(string text, System.Action action, bool hasPriceText = false, bool hasTextAndPrice = false)
+        public void Open(string text, System.Action action = null, bool hasPriceText = false, bool hasTextAndPrice = false)
         {
             Open(text, hasTextAndPrice, new ButtonValues[]
             {

@@ -50,7 +50,7 @@ namespace Assets.Scripts.View
             get { return StateHolder.Instance.HopoverPuzzle; }
         }
 
-        protected void print(object obj)
+        protected static void print(object obj)
         {
             Debug.Log(obj);
         }
@@ -142,7 +142,7 @@ namespace Assets.Scripts.View
             }
         }
 
-        protected Sequence ShowOpenAnimation(List<AnimationBundle> animationBundles, Action openCallback, float duration)
+        protected Sequence ShowOpenAnimation(List<AnimationBundle> animationBundles, Action openCallback, float duration = 0.45f)
         {
             var sequence = DOTween.Sequence();
             foreach (var animationBundle in animationBundles)

@@ -44,7 +44,7 @@ namespace Assets.Scripts.View
             // Handlers are added on each Open and removed in Close, so Open and Close must stay
             // paired or the handlers register twice.
             btnClose.OnClick += Close;
-            btnYes.OnClick += LevelsView.LevelsViewControllerHandler.GoToRateUs;
+            btnYes.OnClick += Scripts.LevelsView.LevelsViewControllerHandler.GoToRateUs;
             btnNo.OnClick += Close;
             btnBg.OnClick += Close;
         }
@@ -52,7 +52,7 @@ namespace Assets.Scripts.View
         public override void Close()
         {
             btnClose.OnClick -= Close;
-            btnYes.OnClick -= LevelsView.LevelsViewControllerHandler.GoToRateUs;
+            btnYes.OnClick -= Scripts.LevelsView.LevelsViewControllerHandler.GoToRateUs;
             btnNo.OnClick -= Close;
             btnBg.OnClick -= Close;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using View;
 using View.Shop;
 using Object = UnityEngine.Object;
-using Toggle = Assets.Scripts.Scene.Toggle;
 
 namespace Assets.Scripts.View
 {

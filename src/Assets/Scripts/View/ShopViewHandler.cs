@@ -18,7 +18,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Constants = State.Constants;
+using Constants = Assets.Scripts.Constants;
 using System.Collections;
 using DG.Tweening;
 using StateHolder = State.StateHolder;

@@ -9,25 +9,17 @@ using Assets.TK2DEasyBinding.Core;
 using MeldeFen.Match3;
 using MeldeFen.Match3.Code.Json;
 using MeldeFen.Match3.Code.Loader;
-using MeldeFen.Match3.Code.Logger;
 using MeldeFen.Match3.Code.Mock._2018;
 using MeldeFen.Match3.Code.Shuffle;
-using MeldeFen.Match3.Code.SimpleView;
 using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Mechanic;
 using MeldeFen.Match3.Mechanic.Logic;
-using MeldeFen.Match3.Mechanic.Logic.Core;
-using MeldeFen.Match3.Mechanic.Logic.Listener;
-using MeldeFen.Match3.Mechanic.Logic.Targets;
-using MeldeFen.Match3.Mechanic.Logic.TigerChest.EditorScripts;
-using MeldeFen.Match3.Mechanic.Logic.TigerChest.EditorScripts.Mechanic;
 using MeldeFen.Match3.Token;
 using DG.Tweening;
 using Gamelogic.Extensions;
 using Gamelogic.Extensions.Algorithms;
 using Gamelogic.Grids;
 using UnityEngine;
-using Loader = MeldeFen.Match3.Code.Loader.Loader;
 using Object = UnityEngine.Object;
 
 

@@ -91,7 +91,8 @@ namespace MeldeFen.Match3.Code
 			// load through Resources, so the path has no extension.
 			var folder = string.IsNullOrEmpty(folderName) ? Singleton<M3Core>.Instance.Control.FolderName : folderName;
 			var path = folder + "/" + puzzleName;
-			NewPuzzleJson puzzle = null;
+			// The editor reads the levels it saved under the persistent folder first.
+			NewPuzzleJson puzzle = Application.isEditor ? LoadAndDeserializeFromDropbox<NewPuzzleJson>(path + ".json") : null;
 
 			if (puzzle == null)
 			{

@@ -1,4 +1,5 @@
 using System.Linq;
+using Assets.TK2DEasyBinding.Extensions;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using Gamelogic.Extensions;
 using Items.Common;

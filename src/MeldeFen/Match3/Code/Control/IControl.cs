@@ -4,7 +4,7 @@ using Assets.Scripts.Json;
 using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Token;
 using Gamelogic.Grids;
-using M3Core;
+using static M3Core;
 
 namespace MeldeFen.Match3.Code.Control
 {

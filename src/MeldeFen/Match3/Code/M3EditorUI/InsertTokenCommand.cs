@@ -30,7 +30,7 @@ namespace MeldeFen.Match3.Code.M3EditorUI {
             var tokenName = _lastJsonToken.name;
             var token = 
             isNewToken ?
-                M3Core.Instance.AddByPoint(_currentPoint, M3Prefabs.Instance.GetTokenByName(tokenName), null, _lastJsonToken.args, toEditMode: false, insert: false) :
+                M3Core.Instance.AddByPoint(_currentPoint, M3Prefabs.Instance.GetTokenByName(tokenName), null, _lastJsonToken.args) :
                 utils.GetTokenByPoint(_currentPoint);
             if (!isNewToken)
             {
@@ -38,7 +38,7 @@ namespace MeldeFen.Match3.Code.M3EditorUI {
                 // carry it.
                 if (token == null && _lastJsonToken.args != null && _lastJsonToken.args.mechArgs.ContainsKey("Crate"))
                 {
-                    token = M3Core.Instance.AddByPoint(_currentPoint, M3Prefabs.Instance.GetTokenByName("EmptyToken"), null, null, toEditMode: false, insert: false);
+                    token = M3Core.Instance.AddByPoint(_currentPoint, M3Prefabs.Instance.GetTokenByName("EmptyToken"), null, null);
                 }
                 token.LoadArgs(_lastJsonToken.args);
             }
@@ -67,9 +67,7 @@ namespace MeldeFen.Match3.Code.M3EditorUI {
                     _currentPoint,
                     M3Prefabs.Instance.GetTokenByName(_prevTokenJson.name),
                     _prevTokenJson.GetColorObj(),
-                    _prevTokenJson.args,
-                    toEditMode: false,
-                    insert: true);
+                    _prevTokenJson.args);
             }
             else {
                 token = utils.GetTokenByPoint(_currentPoint);

@@ -37,9 +37,7 @@ namespace MeldeFen.Match3.Code.M3EditorUI {
                     _currentPoint,
                     M3Prefabs.Instance.GetTokenByName(_prevTokenJson.name),
                     _prevTokenJson.GetColorObj(),
-                    _prevTokenJson.args,
-                    toEditMode: false,
-                    insert: true);
+                    _prevTokenJson.args);
             
             var tokenToUpdate = token as ICanUpdateTarget;
             if (tokenToUpdate != null)

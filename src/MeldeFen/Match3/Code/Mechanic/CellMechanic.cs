@@ -19,6 +19,10 @@ namespace MeldeFen.Match3.Code.Mechanic {
     }
 
     public class AbstractMechanic {
+        protected M3Core Core {
+            get { return M3Core.Instance; }
+        }
+
         /// <summary>
         /// Base defaults; derived mechanics override only what they use.
         /// </summary>

@@ -84,7 +84,7 @@ namespace MeldeFen.Match3.Code.Token
 			}
 		}
 
-		public void OnVisualPositionChangedEvent(bool isUpdateSelf, bool isUpdateAround, RectPoint[] points)
+		public void OnVisualPositionChangedEvent(bool isUpdateSelf = true, bool isUpdateAround = true, RectPoint[] points = null)
 		{
 			if (VisualPositionChangedEvent != null) {
 				VisualPositionChangedEvent(isUpdateSelf, isUpdateAround, points);
@@ -202,6 +202,14 @@ namespace MeldeFen.Match3.Code.Token
 			get { return 0; }
 		}
 
+		/// <summary>
+		/// Points that a blast set off by this piece reaches. A piece that is no bomb reaches none.
+		/// </summary>
+		public virtual OrderedSet<RectPoint> SelectVictims()
+		{
+			return new OrderedSet<RectPoint>();
+		}
+
 		public virtual void InitColor(TokenColor? tokenColor, bool forceLoadColor = false)
 		{
 		}
@@ -279,7 +287,7 @@ namespace MeldeFen.Match3.Code.Token
 			}
 
 			if (this ["Crate"] > 0) {
-				var crateMechanic = GetMechanic<IntMechanic.CrateIntMechanic>();
+				var crateMechanic = GetMechanic<Mechanic.IntMechanic.CrateIntMechanic>();
 				if (crateMechanic.Color == TokenColor.All || crateMechanic.Color == token.Color) {
 					set.Add(this);
 				}

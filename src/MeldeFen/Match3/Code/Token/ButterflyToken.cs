@@ -10,7 +10,6 @@ using MeldeFen.Match3.Token;
 using DG.Tweening;
 using Gamelogic.Extensions;
 using Gamelogic.Grids;
-using M3Core;
 using UnityEngine;
 
 namespace MeldeFen.Match3.Code.Token
@@ -53,7 +52,7 @@ namespace MeldeFen.Match3.Code.Token
         public void Activate()
         {
             AbstractToken abstractToken;
-            Singleton<M3Core.M3Core>.Instance.tokens.TryGetValue(Point, out abstractToken);
+            Singleton<M3Core>.Instance.tokens.TryGetValue(Point, out abstractToken);
             // Acts only if this token is still the model's token at its point.
             if (abstractToken == null || !abstractToken.Equals(this))
             {
@@ -85,7 +84,7 @@ namespace MeldeFen.Match3.Code.Token
 
         public static Sequence SimplySwap(AbstractToken tokenA, AbstractToken tokenB, AudioClip Whoosh, Action onComplete = null, float duration = -1)
         {
-            var core = Singleton<M3Core.M3Core>.Instance;
+            var core = Singleton<M3Core>.Instance;
             core.Control.StopHintAnimation();
             core.Control.StopWaitingForHint();
             tokenA.KillJump();
@@ -185,12 +184,12 @@ namespace MeldeFen.Match3.Code.Token
         /// </summary>
         public int[] GetClampRange()
         {
-            return new []{Singleton<M3Core.M3Core>.Instance.tokens.Values.OfType<ButterflyToken>().Count(), int.MaxValue};
+            return new []{Singleton<M3Core>.Instance.tokens.Values.OfType<ButterflyToken>().Count(), int.MaxValue};
         }
 
         public void UpdateTarget()
         {
-            M3EditorUtils.UpdateTarget(PuzzleTargetType, amount: true, fly: true, changeCollectableNumber: CanChangeCollectableNumber);
+            M3EditorUtils.UpdateTarget(PuzzleTargetType, allowAddNew: true, allowRemove: true, canChangeCollectableNumber: CanChangeCollectableNumber);
         }
 
         public bool CanChangeCollectableNumber => true;

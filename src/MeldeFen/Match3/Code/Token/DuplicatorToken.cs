@@ -147,7 +147,7 @@ namespace MeldeFen.Match3.Code.Token
 				pos.z = -5;
 				tr.position = pos;
 
-				Core.MarkAsMoving(newToken);
+				Core.MarkAsMoving(newToken, "NewToken here");
 
 				var seq = DOTween.Sequence();
 				seq.SetDelay(0.1f);

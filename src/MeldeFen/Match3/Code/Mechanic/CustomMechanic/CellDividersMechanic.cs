@@ -16,7 +16,7 @@ namespace MeldeFen.Match3.Code.Mechanic.CustomMechanic
   /// CellController.BorderDirections. A wall with no lives entry is a plain wall; a wall with an
   /// entry uses that number to pick a wood sprite.
   /// </summary>
-  public class CellDividersMechanic : AbstractCellMechanic
+  public class CellDividersMechanic : AbstractCellMechanic, IMechanic
   {
     /// <summary>
     /// Remembers the pop that last hit this cell, so one pop takes at most one life here.

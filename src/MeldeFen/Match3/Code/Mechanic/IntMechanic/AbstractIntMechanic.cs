@@ -7,7 +7,7 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
   /// Base class for mechanics stored as one integer level. Setting IntValue always refreshes the
   /// view.
   /// </summary>
-  public abstract class AbstractIntMechanic : AbstractMechanic
+  public abstract class AbstractIntMechanic : AbstractMechanic, IIntMechanic
   {
     protected int _intValue;
     public abstract string MechanicKey { get; }

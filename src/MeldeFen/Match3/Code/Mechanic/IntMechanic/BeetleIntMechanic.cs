@@ -67,7 +67,7 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
         Core.UpdateTargetsView();
         Core.UIController.OnChange();
       }
-      Core.AddJsonMechanic(MechanicKey, new JsonMechanic { Values = new Dictionary<string, int> { {"maxOnField", 3} } });
+      Core.AddJsonMechanic(MechanicKey, new Json.JsonMechanic { Values = new Dictionary<string, int> { {"maxOnField", 3} } });
     }
 
     public override void Toggle()

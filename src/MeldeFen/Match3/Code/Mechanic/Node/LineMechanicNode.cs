@@ -176,7 +176,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
         /// Only reacts to the Points mechanic; it creates the Points target, updates it, or removes
         /// it.
         /// </summary>
-        public void OnChange(string key, JsonMechanic mechanic)
+        public void OnChange(string key, Json.JsonMechanic mechanic)
         {
             if (!key.Equals(PuzzleTargetType.Points.ToString()))
             {

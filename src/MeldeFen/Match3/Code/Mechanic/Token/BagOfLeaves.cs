@@ -12,7 +12,6 @@ using Gamelogic.Extensions;
 using Gamelogic.Extensions.Algorithms;
 using Gamelogic.Grids;
 using UnityEngine;
-using M3Core = Assets.MeldeFen.Match3.Scripts.M3Core;
 
 namespace MeldeFen.Match3.Code.Mechanic.Token{
 	/// <summary>

@@ -9,7 +9,7 @@ using DG.Tweening;
 using Gamelogic.Extensions;
 using Gamelogic.Extensions.Algorithms;
 using Gamelogic.Grids;
-using M3Core;
+using static M3Core;
 using TMPro;
 
 namespace MeldeFen.Match3.Code.Mechanic.Token

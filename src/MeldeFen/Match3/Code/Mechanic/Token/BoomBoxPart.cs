@@ -1,5 +1,4 @@
 using MeldeFen.Match3.Code.Token;
-using M3Core;
 using System.Collections.Generic;
 
 namespace MeldeFen.Match3.Code.Mechanic.Token

@@ -144,7 +144,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
 
         public void UpdateTarget()
         {
-            M3EditorUtils.UpdateTarget(PuzzleTargetType, amount: true, fly: true, changeCollectableNumber: false);
+            M3EditorUtils.UpdateTarget(PuzzleTargetType, allowAddNew: true, allowRemove: true, canChangeCollectableNumber: false);
         }
 
         public bool CanChangeCollectableNumber => false;

@@ -44,7 +44,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
 			base.Init(m3CoreArg);
 			// The mechanic defaults are registered first so the "newValue" read on the next line
 			// has an entry.
-			Singleton<M3Core>.Instance.AddJsonMechanic(GetType().Name, new JsonMechanic { Values = new Dictionary<string, int> { { "tFreq", 0 }, { "newValue", InitValue } } });
+			Singleton<M3Core>.Instance.AddJsonMechanic(GetType().Name, new Json.JsonMechanic { Values = new Dictionary<string, int> { { "tFreq", 0 }, { "newValue", InitValue } } });
 			Counter = Singleton<M3Core>.Instance.Mechanics[GetType().Name].Values["newValue"];
 		}
 

@@ -32,7 +32,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
 		{
 			base.Init(_m3Core);
 			// Defaults: spawn frequency 10 and at most 3 treats on the field.
-			Core.AddJsonMechanic(GetType().Name, new JsonMechanic { Values = new Dictionary<string, int> { { "tFreq", 10 }, { "maxOnField", 3 } } });
+			Core.AddJsonMechanic(GetType().Name, new Json.JsonMechanic { Values = new Dictionary<string, int> { { "tFreq", 10 }, { "maxOnField", 3 } } });
 		}
 
 		public override bool CanAffectNeighbours

@@ -107,7 +107,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
         /// </summary>
         public override void Init( M3Core m3CoreArg )
         {
-            this.Core.AddJsonMechanic(GetType().Name, new JsonMechanic
+            this.Core.AddJsonMechanic(GetType().Name, new Json.JsonMechanic
             {
                 Values = new Dictionary<string, int>
                 {

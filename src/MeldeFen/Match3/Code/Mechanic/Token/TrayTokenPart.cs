@@ -75,7 +75,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
 		{
 			// Host is locked before popping; PopImpl drops repeats of the same context.
 			Core.Lock(new HashSet<AbstractToken>() { _host }, "Lock");
-			_host.Pop(popContext);
+			_host.Pop(popContext, false);
 		}
 	}
 }

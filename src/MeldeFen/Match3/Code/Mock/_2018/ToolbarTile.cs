@@ -79,7 +79,7 @@ namespace MeldeFen.Match3.Code.Mock._2018
             // component.
             _json = obj.ToJson();
             obj.OnUpdateForToolbarTileViewEvent();
-            obj.OnVisualPositionChangedEvent();
+            obj.OnVisualPositionChangedEvent(true, false, null);
 
             // Subscribed before stripping; the handler belongs to the token instance.
             SelectedInToolbarEvent += obj.OnSelectedInToolbar;

@@ -1,3 +1,4 @@
+// 2D Toolkit's own interface, once vendored in src/tk2dRuntime: kept here so the stand-in's sprites and text meshes implement it.
 using UnityEngine;
 
 namespace tk2dRuntime {
