@@ -90,6 +90,7 @@ namespace DG.Tweening
 
         internal Sequence Add(float at, Tween t)
         {
+            if (t == null) return this; // a null tween is not added, as DOTween does
             t.nested = true;
             TweenManager.tweens.Remove(t);
             if (t.loops < 0) t.loops = 1;

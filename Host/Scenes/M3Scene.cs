@@ -1,0 +1,114 @@
+// M3Scene, the match-3 level (issue 13): the board view opens the start view, Play starts the board; the popups
+// around a level (victory, pause, out of moves, try again, pickaxe, boosters, lucky box) are built closed.
+using System;
+using System.Linq;
+using Assets.Scripts.View;
+using Items.Common;
+using MeldeFen.Match3.Code;
+using MeldeFen.Match3.Code.Mechanic.Node;
+using MeldeFen.TK2DEasyBinding.MonoView;
+using TMPro;
+using UnityEngine;
+using View;
+using View.M3;
+using View.M3.DLS;
+using View.M3.Items;
+using View.MonoView;
+using Object = UnityEngine.Object;
+
+namespace Host.Scenes
+{
+    public static class M3Scene
+    {
+        public static void Build()
+        {
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.AddComponent<Camera>();
+            new GameObject("tk2dUIManager").AddComponent<tk2dUIManager>();
+            M3Pieces.Register();
+            var m3 = M3Pieces.Board();
+            var wrapped = WrappedItem();
+
+            var board = ViewBuilder.View<M3BoardViewHandler>(typeof(M3BoardView), true, lists: new[] { ("Targets", wrapped) });
+            // The board's own objects are under M3_HOLDER/M3, where Start and Init find them.
+            foreach (var stray in new Component[] { board.m3Core, board.boardUIItem, board.soundController, board.M3.transform })
+                Object.DestroyImmediate(stray.gameObject);
+            board.M3MusicList = new[] { new AudioClip { name = "M3Music" } };
+            board.PiggyBank.gameObject.SetActive(false);
+            board.transform.Find("Rainbow").gameObject.AddComponent<tk2dUIProgressBar>();
+
+            var start = ViewBuilder.View<M3StartViewHandler>(typeof(M3StartView), false, lists: new[] { ("Boosters", wrapped) });
+            Paths(start.transform, "UpperLeft/LifeBlock", "UpperRight/Resources", "BottomRight/ShopButton",
+                "BottomRight/SpecialOfferButton", "BottomLeft/DLSButton");
+            start.TargetItems.Prefab = TargetItem();
+
+            ViewBuilder.View<M3BoosterPurchaseViewHandler>(typeof(M3BoosterPurchaseView), false);
+            ViewBuilder.View<M3ChooseCellViewHandler>(typeof(M3ChooseCellView), false);
+            ViewBuilder.View<M3OutOfPickaxesViewHandler>(typeof(M3OutOfPickaxesView), false);
+            ViewBuilder.View<M3OutOfLivesViewHandler>(typeof(M3OutOfLivesView), false);
+            ViewBuilder.View<M3OutOfMovesViewHandler>(typeof(M3OutOfMovesView), false).TargetItems.Prefab = TargetItem();
+            ViewBuilder.View<M3TryAgainViewHandler>(typeof(M3TryAgainView), false);
+            ViewBuilder.View<BoardResourcesViewHandler>(typeof(BoardResourcesView), false);
+            ViewBuilder.View<MessageViewHandler>(typeof(MessageView), false);
+
+            var pause = ViewBuilder.View<PauseViewHandler>(typeof(PauseView), false);
+            Paths(pause.transform, "BlackBG", "UpperLeft/ResumeButton");
+            pause.Buttons = new[] { "Levels", "Restart" }.Select(k => pause.transform.Find(k)).ToArray();
+
+            var victory = ViewBuilder.View<VictoryViewHandler>(typeof(VictoryView), false);
+            victory.BottomParts = new[] { "BottomLeft/Part", "BottomRight/Part" }.Select(p => Paths(victory.transform, p)[0]).ToArray();
+            foreach (var part in victory.BottomParts) part.parent.gameObject.AddComponent<tk2dCameraAnchor>();
+
+            var dls = ViewBuilder.View<M3DSLViewHandler>(typeof(M3DSLView), false);
+            dls.List = typeof(DLSProduct).Assembly.GetTypes()
+                .Where(t => typeof(DLSProduct).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(DLSList))
+                .Select(t => Prefab("DLS/" + t.Name, go => go.AddComponent(t)).GetComponent<DLSProduct>()).ToList();
+        }
+
+        // Objects at paths under root: an existing direct child with the last name moves there, else a new one.
+        public static Transform[] Paths(Transform root, params string[] paths)
+        {
+            return paths.Select(path =>
+            {
+                var found = root.Find(path);
+                if (found != null) return found;
+                var parent = root;
+                var parts = path.Split('/');
+                foreach (var name in parts.Take(parts.Length - 1))
+                    parent = parent.Find(name) ?? ViewBuilder.Child(parent, name).transform;
+                var t = root.Find(parts[^1]) ?? ViewBuilder.Child(parent, parts[^1]).transform;
+                t.SetParent(parent, false);
+                return t;
+            }).ToArray();
+        }
+
+        private static GameObject Prefab(string path, Action<GameObject> build)
+        {
+            Driver.RegisterPrefab(path, build);
+            return Driver.Prefab(path);
+        }
+
+        // A wrapped-item list's item (LibWrappedItems): Text, IsChecked, OnClick and the picture's pivot "Sprite".
+        private static GameObject WrappedItem()
+        {
+            return Prefab("M3WrappedItem", go =>
+            {
+                go.AddComponent<tk2dUILayout>();
+                foreach (var key in new[] { "Text", "IsChecked", "OnClick" }) ViewBuilder.Key(go.transform, key);
+                ViewBuilder.Child(go.transform, "Sprite");
+            });
+        }
+
+        // A target of the start and out-of-moves views: its text, its check mark and the picture's pivot "Sprite".
+        private static TargetItemController TargetItem()
+        {
+            return Prefab("M3TargetItem", go =>
+            {
+                var item = go.AddComponent<TargetItemController>();
+                item.Text = ViewBuilder.Child(go.transform, "Text").AddComponent<TextMeshPro>();
+                item.Checked = ViewBuilder.Child(go.transform, "Checked");
+                ViewBuilder.Child(go.transform, "Sprite");
+            }).GetComponent<TargetItemController>();
+        }
+    }
+}

@@ -1,0 +1,38 @@
+// The tests' way into the program: the host's start and commands on a fresh persistent folder.
+// The engine is one static world, so the tests run one at a time.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public static class Game
+    {
+        // A new, empty persistent folder (save.json, PlayerPrefs, cloud files).
+        public static string NewFolder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "blackies-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        // Starts the program at a scene, as `dotnet run --project Host -- scene` does.
+        public static string Start(string scene = "TreeScene", string folder = null)
+        {
+            folder ??= NewFolder();
+            Host.Program.Start(folder, scene);
+            return folder;
+        }
+
+        // Runs a host command line ("click TitleVM.Play", "wait 2", "swipe left"...).
+        public static void Do(string command)
+        {
+            if (!Host.Commands.Run(command)) throw new ArgumentException("not a command: " + command);
+        }
+
+        // What the screen shows, a line an object, as the host's `show` prints it.
+        public static List<string> Shown() => Host.Commands.Shown();
+    }
+}
