@@ -30,6 +30,7 @@ namespace Host
                 case "click": Item(line.Substring(5).Trim()).SimulateClick(); break;
                 case "tap": Driver.Tap(new Vector2(F(1), F(2))); break;
                 case "drag": Drag(new Vector2(F(1), F(2)), new Vector2(F(3), F(4))); break;
+                case "hold": Hold(Item(string.Join(" ", a.Skip(1).SkipLast(1))), F(a.Length - 1)); break;
                 case "swipe": Swipe(a[1]); break;
                 case "key": Driver.PressKey(Enum.Parse<KeyCode>(a[1], true)); break;
                 case "wait": Driver.RunSeconds(F(1)); return true;
@@ -42,7 +43,7 @@ namespace Host
         }
 
         // The active UI item at a hierarchy path ("TitleView/Play"), else on an object bound to a path ("TitleVM.Play"),
-        // else one showing that text itself or in a child (a list row: "click Русский").
+        // else one showing that text itself or in a child (a list row: "click Русский"), else a text or picture in it.
         private static tk2dUIItem Item(string path)
         {
             var items = Object.FindObjectsOfType<tk2dUIItem>().Where(i => i.isActiveAndEnabled)
@@ -51,6 +52,10 @@ namespace Host
                 ?? items.FirstOrDefault(i => i.GetComponents<tk2dBinding>().Any(b => b.Path == path))
                 ?? items.FirstOrDefault(i => i.GetComponent<tk2dTextMesh>()?.text == path) // a button by its own text
                 ?? items.FirstOrDefault(i => i.GetComponentsInChildren<tk2dTextMesh>().Any(t => t.text == path)) // a list row by its text
+                ?? items.Where(i => i.GetComponentsInChildren<TMP_Text>().Any(t => t.text == path)
+                    || i.GetComponentsInChildren<tk2dBaseSprite>().Any(t => t.CurrentSprite?.name == path)) // or its picture:
+                    .OrderBy(i => (OnScreen(i.transform.position) ? 0 : 1, -Driver.PathOf(i.gameObject).Count(c => c == '/')))
+                    .FirstOrDefault() // the innermost button holding it (a row, not the list's scroll area)
                 ?? throw new ArgumentException("no active button at " + path);
         }
 
@@ -64,6 +69,15 @@ namespace Host
         {
             var p = ToScreen(world);
             return p.x >= 0 && p.x <= Screen.width && p.y >= 0 && p.y <= Screen.height;
+        }
+
+        // Presses the item where it is on screen (its collider takes the touch), holds it the seconds given, lets go.
+        private static void Hold(tk2dUIItem item, float seconds)
+        {
+            Driver.SetMousePosition(ToScreen(item.transform.position));
+            Driver.MouseDown();
+            Driver.RunSeconds(seconds);
+            Driver.MouseUp();
         }
 
         private static void Drag(Vector2 from, Vector2 to)
@@ -116,7 +130,7 @@ namespace Host
             var core = Object.FindObjectOfType<M3Core>();
             if (core == null || core.Cells == null || core.Cells.Count == 0)
             {
-                if (!HopoverBoard()) Console.WriteLine("No board on screen");
+                if (!HopoverBoard() && !Scenes.MiniGames.Board()) Console.WriteLine("No board on screen");
                 return;
             }
             var names = core.Cells.Keys.ToDictionary(p => p, p => core.tokens.TryGetValue(p, out var t) && t != null ? Name(t) : ".");

@@ -2,7 +2,8 @@
 // static Build()), frames run on the engine stand-in's clock, typed commands become input (Commands.cs).
 //   dotnet run --project Host [-- SceneName]      (default: TreeScene, the game's first scene)
 // Persistent data (PlayerPrefs, save.json) live in the folder $BLACKIES_DATA, else ./save; web requests read files
-// under $BLACKIES_WEB, else ./web (see UnityWebRequest in stubs/UnityEngine/Assets.cs).
+// under $BLACKIES_WEB, else web/ beside the program, built from Host/web (see Host.csproj and UnityWebRequest in
+// stubs/UnityEngine/Assets.cs).
 using System;
 using System.IO;
 using System.Reflection;
@@ -26,7 +27,7 @@ namespace Host
                 Console.WriteLine("> " + line);
                 try
                 {
-                    if (!Commands.Run(line)) Console.WriteLine("Commands: click <path>, tap x y, drag x1 y1 x2 y2, swipe left|right|up|down, key <KeyCode>, wait <s>, show, board, quit");
+                    if (!Commands.Run(line)) Console.WriteLine("Commands: click <path>, tap x y, hold <path> <s>, drag x1 y1 x2 y2, swipe left|right|up|down, key <KeyCode>, wait <s>, show, board, quit");
                 }
                 catch (Exception e) // a mistyped command, or the game failing in a click as Unity would log it
                 {
@@ -45,11 +46,12 @@ namespace Host
         {
             Driver.Reset(persistentFolder);
             Driver.ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
-            Driver.WebRoot = Path.GetFullPath(Environment.GetEnvironmentVariable("BLACKIES_WEB") ?? "web");
+            Driver.WebRoot = Path.GetFullPath(Environment.GetEnvironmentVariable("BLACKIES_WEB") ?? Path.Combine(AppContext.BaseDirectory, "web"));
             foreach (var t in typeof(Program).Assembly.GetTypes())
             {
                 var build = t.Namespace == "Host.Scenes" ? t.GetMethod("Build", BindingFlags.Public | BindingFlags.Static, Type.EmptyTypes) : null;
-                if (build != null) Driver.RegisterScene(t.Name, build.CreateDelegate<Action>());
+                // A scene whose name can't be a class name ("2048") gives it in a `public const string Name`.
+                if (build != null) Driver.RegisterScene(t.GetField("Name")?.GetRawConstantValue() as string ?? t.Name, build.CreateDelegate<Action>());
             }
             Driver.LoadScene(scene);
             Driver.RunSeconds(0.5f);

@@ -7,6 +7,8 @@ using Assets.Scripts.Input;
 using Assets.Scripts.LevelsView;
 using Assets.Scripts.View;
 using Assets.TK2DEasyBinding.Bindings;
+using Fx;
+using PathologicalGames;
 using State;
 using UnityEngine;
 using View.MonoView;
@@ -56,6 +58,16 @@ namespace Host.Scenes
 
             ViewBuilder.View<ShopViewHandler>(typeof(ShopView), false);
             ViewBuilder.View<MessageViewHandler>(typeof(MessageView), false);
+            Emitter();
+        }
+
+        // The resource emitter (coins and hints flying to their counters), the shared pool it spawns from and the
+        // floating "+n" text it shows.
+        public static void Emitter()
+        {
+            Driver.RegisterPrefab("FloatingText", go => go.AddComponent<tk2dTextMesh>());
+            var pool = new GameObject("SharedPool");
+            pool.AddComponent<SharedPool>().Pool = pool.AddComponent<SpawnPool>();
             ViewBuilder.Fill(new GameObject("ResourceEmitterView").AddComponent<ResourceEmitterView>());
         }
 
@@ -85,7 +97,7 @@ namespace Host.Scenes
         {
             Driver.RegisterPrefab("Hopover/Sprites", go => go.AddComponent<tk2dSpriteCollectionData>().spriteDefinitions =
                 new[] { "IconStarFull", "IconStarHollow", "IconCrown", "IconLock", "Dot", "SolutionPin", "SolutionPinBG", "SolutionPinOff",
-                        "SimpleCat", "FixedCat", "Finish", "SimpleArrow", "Gun", "Hint", "HintArrow", "Nightcap", "Finger", "forest" }
+                        "SimpleCat", "FixedCat", "Finish", "SimpleArrow", "Gun", "Hint", "HintArrow", "Nightcap", "Finger" }
                     .Select(n => new tk2dSpriteDefinition { name = n }).ToArray());
             Driver.RegisterPrefab("Hopover/Star", go => Sprite(go, "IconStarHollow"));
             Driver.RegisterPrefab("Hopover/Crown", go => Sprite(go, "IconCrown"));

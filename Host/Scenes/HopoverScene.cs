@@ -7,7 +7,6 @@ using Assets.Scripts.Grid;
 using Assets.Scripts.View;
 using SceneController;
 using UnityEngine;
-using View.MonoView;
 
 namespace Host.Scenes
 {
@@ -39,7 +38,7 @@ namespace Host.Scenes
             ViewBuilder.View<RateUsViewHandler>(typeof(RateUsView), false);
             ViewBuilder.View<ShopViewHandler>(typeof(ShopView), false);
             ViewBuilder.View<MessageViewHandler>(typeof(MessageView), false);
-            ViewBuilder.Fill(new GameObject("ResourceEmitterView").AddComponent<ResourceEmitterView>());
+            HopoverLevelsScene.Emitter();
         }
 
         // The victory view: its stars and crown are inactive templates the pool copies; the two bottom parts slide up

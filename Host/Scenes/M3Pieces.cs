@@ -54,7 +54,11 @@ namespace Host.Scenes
         {
             var holder = new GameObject("M3_HOLDER");
             var m3 = ViewBuilder.Child(holder.transform, "M3");
-            ViewBuilder.Child(m3.transform, "M3_CORE").AddComponent<M3Core>().loadColors = true; // a level's colours hold
+            // Inspector values: a level's colours hold, refills fall in one tween from above the board (M3Gravity),
+            // 0.3 s a cell (its comments' example).
+            var core = ViewBuilder.Child(m3.transform, "M3_CORE").AddComponent<M3Core>();
+            core.loadColors = core.allowLongTweens = true;
+            core.simulationDurationPerCell = 0.3f;
             ViewBuilder.Child(m3.transform, "M3_SOUND").AddComponent<M3SoundController>();
             var input = ViewBuilder.Child(m3.transform, "M3_BoardUIItem");
             input.AddComponent<tk2dUIItem>();

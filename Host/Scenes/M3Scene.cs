@@ -3,6 +3,8 @@
 using System;
 using System.Linq;
 using Assets.Scripts.View;
+using Fx;
+using PathologicalGames;
 using Items.Common;
 using MeldeFen.Match3.Code;
 using MeldeFen.Match3.Code.Mechanic.Node;
@@ -34,13 +36,17 @@ namespace Host.Scenes
             foreach (var stray in new Component[] { board.m3Core, board.boardUIItem, board.soundController, board.M3.transform })
                 Object.DestroyImmediate(stray.gameObject);
             board.M3MusicList = new[] { new AudioClip { name = "M3Music" } };
+            ViewBuilder.Fill(board.PiggyBank);
             board.PiggyBank.gameObject.SetActive(false);
+            ViewBuilder.Child(board.Pickaxe.transform, "Center").AddComponent<tk2dSprite>();
             board.transform.Find("Rainbow").gameObject.AddComponent<tk2dUIProgressBar>();
 
             var start = ViewBuilder.View<M3StartViewHandler>(typeof(M3StartView), false, lists: new[] { ("Boosters", wrapped) });
             Paths(start.transform, "UpperLeft/LifeBlock", "UpperRight/Resources", "BottomRight/ShopButton",
                 "BottomRight/SpecialOfferButton", "BottomLeft/DLSButton");
             start.TargetItems.Prefab = TargetItem();
+            Challenges.AddToM3Scene(start); // the crown, wins and mountain events of the start view
+            Shop.Add(start.transform.Find("BottomRight/ShopButton")); // the shop, its button and the special offer (issue 15)
 
             ViewBuilder.View<M3BoosterPurchaseViewHandler>(typeof(M3BoosterPurchaseView), false);
             ViewBuilder.View<M3ChooseCellViewHandler>(typeof(M3ChooseCellView), false);
@@ -58,6 +64,11 @@ namespace Host.Scenes
             var victory = ViewBuilder.View<VictoryViewHandler>(typeof(VictoryView), false);
             victory.BottomParts = new[] { "BottomLeft/Part", "BottomRight/Part" }.Select(p => Paths(victory.transform, p)[0]).ToArray();
             foreach (var part in victory.BottomParts) part.parent.gameObject.AddComponent<tk2dCameraAnchor>();
+
+            ViewBuilder.Fill(new GameObject("ResourceEmitterView").AddComponent<ResourceEmitterView>());
+            Driver.RegisterPrefab("FloatingText", go => go.AddComponent<tk2dTextMesh>());
+            var pool = new GameObject("SharedPool");
+            pool.AddComponent<SharedPool>().Pool = pool.AddComponent<SpawnPool>();
 
             var dls = ViewBuilder.View<M3DSLViewHandler>(typeof(M3DSLView), false);
             dls.List = typeof(DLSProduct).Assembly.GetTypes()

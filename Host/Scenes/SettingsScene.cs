@@ -15,11 +15,12 @@ namespace Host.Scenes
             camera.AddComponent<Camera>();
             new GameObject("tk2dUIManager").AddComponent<tk2dUIManager>();
 
-            // Platf.OnSettingsOpen_DEV finds "UI/SettingsView/DevTestButton" and shows it to developer accounts.
+            // Platf.OnSettingsOpen_DEV finds "UI/SettingsView/DevTestButton" for developer accounts and hooks it to the Dev
+            // scene. GameObject.Find skips inactive objects, so it is active; with no look and no click for anyone else.
             var ui = new GameObject("UI").transform;
             var settings = ViewBuilder.View<SettingsViewHandler>(typeof(SettingsView), true, ui,
                 same: new[] { ("AchievmentButton", "AchievmentsButton") });
-            ViewBuilder.Child(settings.transform, "DevTestButton").AddComponent<tk2dUIItem>().gameObject.SetActive(false);
+            ViewBuilder.Child(settings.transform, "DevTestButton").AddComponent<tk2dUIItem>();
 
             // Its [BindingValue] reads "PauseView", a label only: the view is found by "LanguageSelectView.IsVisible".
             var languages = ViewBuilder.View<LanguageSelectViewHandler>(typeof(LanguageSelectView), false, ui,

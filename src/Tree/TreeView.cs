@@ -686,6 +686,8 @@ namespace Tree
                 path = start + "iOS/" + dlcName;
 #elif UNITY_ANDROID
                 path = start + "Android/" + dlcName;
+#else
+                path = start + "StandaloneWindows/" + dlcName;
 #endif
                 if (Application.isEditor)
                 {
@@ -706,6 +708,8 @@ namespace Tree
                 return getHash128("AssetBundlesHash/" + dlcName + "-iOS");
 #elif UNITY_ANDROID
                 return getHash128("AssetBundlesHash/" + dlcName + "-Android");
+#else
+                return getHash128("AssetBundlesHash/" + dlcName + "-StandaloneWindows");
 #endif
                 return new Hash128();
             }

@@ -181,7 +181,7 @@ namespace View {
             if(build>save.bunldeVersionCode) {
                 // Players with no progress get no reward; their stored version is just brought up
                 // to date.
-                if(save.completed.Count>0 || save.currentM3Puzzle>0) {
+                if(save.completed.Count>0 || save.currentM3Puzzle>1) {
                     var text = StateHolder.GetTranslation("thank_you_for_update") + "\n" + StateHolder.GetTranslation("we_love_you");
                     Views.Get<MessageViewHandler>().Open(text, false, new[] {
                         new ButtonValues {

@@ -1,10 +1,13 @@
 // Stand-in for Firebase (Firebase, Firebase.RemoteConfig, Firebase.Analytics): dependencies are available,
-// remote config answers the defaults it was given (no server to fetch from), analytics events are recorded
+// remote config fetches the values the file remote_config.json under Driver.WebRoot holds (the server), if any, and
+// answers them once activated, else the defaults it was given; analytics events are recorded
 // in FirebaseAnalytics.LoggedEvents. Tasks are already complete and their ContinueWith runs at once.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 
 namespace Firebase
 {
@@ -44,20 +47,35 @@ namespace Firebase.RemoteConfig
     public static class FirebaseRemoteConfig
     {
         static readonly Dictionary<string, object> Defaults = new Dictionary<string, object>();
+        static readonly Dictionary<string, object> Active = new Dictionary<string, object>();
+        static Dictionary<string, object> fetched;
 
         public static void SetDefaults(IDictionary<string, object> defaults)
         {
             Defaults.Clear();
+            Active.Clear();
             foreach (var kv in defaults) Defaults[kv.Key] = kv.Value;
         }
 
-        public static DoneTask FetchAsync() => new DoneTask();
-        public static DoneTask FetchAsync(TimeSpan cacheExpiration) => new DoneTask();
+        public static DoneTask FetchAsync()
+        {
+            var file = UnityEngine.Driver.WebRoot == null ? null : Path.Combine(UnityEngine.Driver.WebRoot, "remote_config.json");
+            fetched = file != null && File.Exists(file) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(file)) : null;
+            return new DoneTask();
+        }
+        public static DoneTask FetchAsync(TimeSpan cacheExpiration) => FetchAsync();
 
-        // Nothing was ever fetched, so there is nothing to activate.
-        public static bool ActivateFetched() => false;
+        // True when fetched values were made the active ones.
+        public static bool ActivateFetched()
+        {
+            if (fetched == null) return false;
+            foreach (var kv in fetched) Active[kv.Key] = kv.Value;
+            fetched = null;
+            return true;
+        }
 
-        public static ConfigValue GetValue(string key) => new ConfigValue(Defaults.TryGetValue(key, out var v) ? v : null);
+        public static ConfigValue GetValue(string key) =>
+            new ConfigValue(Active.TryGetValue(key, out var a) ? a : Defaults.TryGetValue(key, out var v) ? v : null);
     }
 }
 

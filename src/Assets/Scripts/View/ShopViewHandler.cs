@@ -548,7 +548,7 @@ namespace Assets.Scripts.View {
                 itemsArray.Insert(3,ShopViewHandler.items[State.StateHolder.Instance.Offer.number + 5]);
             }
 
-            var items = page.GetComponentInChildren<ShopItems>();
+            var items = page.GetComponentInChildren<ShopItems>(true); // the shop is still closed: it opens 0.1 s later
             items.Clear();
             // Page 0 covers itemsArray indices 0..4 and page 1 covers 5..9. The end is clamped to
             // 10, so itemsArray needs at least 10 entries or GetShopViewItem throws.
