@@ -32,7 +32,7 @@ namespace Host
                 case "drag": Drag(new Vector2(F(1), F(2)), new Vector2(F(3), F(4))); break;
                 case "hold": Hold(Item(string.Join(" ", a.Skip(1).SkipLast(1))), F(a.Length - 1)); break;
                 case "swipe": Swipe(a[1]); break;
-                case "key": Driver.PressKey(Enum.Parse<KeyCode>(a[1], true)); break;
+                case "key": foreach (var k in a[1].Split('+')) Driver.PressKey(Enum.Parse<KeyCode>(k, true)); break; // LeftShift+S: held together
                 case "wait": Driver.RunSeconds(F(1)); return true;
                 case "show": Shown().ForEach(Console.WriteLine); return true;
                 case "board": Board(); return true;

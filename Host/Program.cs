@@ -53,6 +53,7 @@ namespace Host
                 // A scene whose name can't be a class name ("2048") gives it in a `public const string Name`.
                 if (build != null) Driver.RegisterScene(t.GetField("Name")?.GetRawConstantValue() as string ?? t.Name, build.CreateDelegate<Action>());
             }
+            Driver.IsEditor = scene == "Editor"; // the level editor's own start is the only one in the editor
             Driver.LoadScene(scene);
             Driver.RunSeconds(0.5f);
         }

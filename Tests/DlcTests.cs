@@ -1,8 +1,11 @@
 // Content packs (issue 21): the DLC scene queues the packs, downloads them from the host's web folder, checks them
 // against the shipped hashes, caches them and goes back to the tree.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Assets.MeldeFen.Common.Utils;
+using Assets.Scripts.Domain;
 using Tree.Code;
 using Tree.DLC;
 using UnityEngine;
@@ -16,8 +19,67 @@ namespace Tests
 
         private static string Message() => Game.Shown().FirstOrDefault(l => l.StartsWith("MessageView/Text "));
 
-        // Opens the DLC scene for a pack (null: none, the list only), as TreeView.ShowNewDataMessage does (staying there: not from the tree), and
-        // steps a frame at a time, noting the packs in the order they come into the cache.
+        // A returning player who has completed a hop-over level (so the title offers the hop-over), answered the
+        // sign-in question and is up to date.
+        private static string PlayerFolder(int currentTree = 0)
+        {
+            var folder = Game.NewFolder();
+            var save = new JsonSave
+            {
+                Version = 20, today = DateTime.UtcNow.ToString("yyyy-MM-dd"), Events = { "google_auth_ask" }, bunldeVersionCode = 1,
+                completed = { { "1", null } }, CurrentTree = currentTree
+            };
+            File.WriteAllText(Path.Combine(folder, "save.json"), FileUtils_M3Core.Serialize(save));
+            return folder;
+        }
+
+        // The title's hop-over button with the pack not cached: the new-data message, then the DLC scene downloads and
+        // caches the pack and goes back to the tree; the button now opens the hop-over levels, also after a restart.
+        [Fact]
+        public void HopoverButtonDownloadsThePackAndThenOpensTheLevels()
+        {
+            var folder = Game.Start("TreeScene", PlayerFolder());
+            Game.Do("click TitleVM.Play");
+            Assert.Contains("New data is available", Message());
+            Game.Do("click MessageView.Click"); // covers the screen, loads the DLC scene, which downloads the pack
+            Assert.Contains("DLC/webRequestBehaviour/partText \"1/1\"", Game.Shown());
+            Game.Do("wait 1");
+            Assert.Equal("TreeScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.True(DLCBehaviour.IsVersionCached("hopover"));
+
+            Game.Start("TreeScene", folder);
+            Game.Do("click TitleVM.Play");
+            Game.Do("wait 1");
+            Assert.Equal("HopoverLevelsScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+
+        // Tree 2 with its pack not cached: the tree waits behind the new-data message; the DLC scene brings the quests'
+        // pack and tree 2's, in that order, goes back and the tree is built with its bundle.
+        [Fact]
+        public void ALockedTreeDownloadsItsPacksAndIsBuiltWithTheBundle()
+        {
+            TreeController.tree2Bundle = null; // kept over scene loads only, not over a restart
+            Game.Start("TreeScene", PlayerFolder(currentTree: 1));
+            Assert.DoesNotContain(Game.Shown(), l => l.Contains("/Trunk/Hole/"));
+            Assert.Contains("New data is available", Message());
+            Game.Do("click MessageView.Click");
+            Assert.Contains("DLC/webRequestBehaviour/partText \"2/2\"", Game.Shown());
+            Game.Do("wait 1");
+            Assert.True(DLCBehaviour.IsVersionCached("treequests") && DLCBehaviour.IsVersionCached("tree2"));
+            Assert.NotNull(TreeController.tree2Bundle);
+            Assert.Contains(Game.Shown(), l => l.Contains("/Trunk/Hole/Workshop/"));
+            TreeController.tree2Bundle = null;
+        }
+
+        // Starts the program at the DLC scene with no download asked for: the pack list only.
+        private static string StartAtPackList(string folder = null)
+        {
+            DLCBehaviour.DlcToDownload = null;
+            return Game.Start("DLC", folder);
+        }
+
+        // Opens the DLC scene for a pack (null: none, the list only) as TreeView.ShowNewDataMessage does, but staying
+        // there (not from the tree), and steps a frame at a time, noting the packs in the order they come into the cache.
         private static List<string> Download(string pack)
         {
             WebRequestBehaviour.FROM_TREE = false;
@@ -42,13 +104,13 @@ namespace Tests
         [InlineData("tree5", "tree2", "tree5")]
         public void PacksAreQueuedInTheKnownOrder(string pack, string cachedBefore, string expected)
         {
-            Game.Start("TreeScene");
-            foreach (var p in cachedBefore.Split(' ', System.StringSplitOptions.RemoveEmptyEntries)) Download(p);
+            StartAtPackList();
+            foreach (var p in cachedBefore.Split(' ', StringSplitOptions.RemoveEmptyEntries)) Download(p);
             Assert.Equal(expected, string.Join(" ", Download(pack)));
         }
 
         // A copy of a folder with the files that keep says.
-        private static string Copy(string folder, System.Func<string, bool> keep)
+        private static string Copy(string folder, Func<string, bool> keep)
         {
             var to = Path.Combine(Game.NewFolder(), Path.GetFileName(folder));
             foreach (var file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories).Where(keep))
@@ -72,12 +134,11 @@ namespace Tests
         [Fact]
         public void APackCachedUnderAnOlderHashCountsAsNotCached()
         {
-            var folder = Game.Start("TreeScene");
+            var folder = StartAtPackList();
             Download("tree2");
-            Game.Start("TreeScene", folder);
+            StartAtPackList(folder);
             Download("tree3");
-            Game.Start("TreeScene", folder);
-            Download(null);
+            StartAtPackList(folder);
             Assert.Equal(new[] { "treequests Cached", "tree2 Cached", "tree3 Cached" }, Rows());
 
             var resources = Copy(Driver.ResourcesRoot, file => true);
@@ -93,7 +154,7 @@ namespace Tests
         [Fact]
         public void NoConnectionOffersToTryAgain()
         {
-            Game.Start("TreeScene");
+            StartAtPackList();
             var web = Driver.WebRoot;
             Driver.WebRoot = Path.Combine(Game.NewFolder(), "web");
             Assert.Empty(Download("hopover"));
@@ -109,7 +170,7 @@ namespace Tests
         [Fact]
         public void AFailedDownloadGoesBackToTheTreeOnNo()
         {
-            Game.Start("TreeScene");
+            StartAtPackList();
             Driver.WebRoot = Copy(Driver.WebRoot, file => Path.GetFileName(file) != "tree4");
             Assert.Empty(Download("tree4"));
             Assert.Contains("Something went wrong", Message());

@@ -10,6 +10,8 @@ namespace Tests
 {
     public static class Game
     {
+        private const System.Reflection.BindingFlags Hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+
         // A new, empty persistent folder (save.json, PlayerPrefs, cloud files).
         public static string NewFolder()
         {
@@ -22,6 +24,9 @@ namespace Tests
         public static string Start(string scene = "TreeScene", string folder = null)
         {
             folder ??= NewFolder();
+            // A new process starts with no Play Games session and no bundle kept in a static field.
+            typeof(GooglePlayGames.PlayGamesPlatform).GetField("_instance", Hidden).SetValue(null, null);
+            typeof(View.TitleViewHandler).GetField("hopoverBundle", Hidden).SetValue(null, null);
             Host.Program.Start(folder, scene);
             return folder;
         }

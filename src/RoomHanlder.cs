@@ -208,9 +208,9 @@ public class RoomHanlder : MonoBehaviour
             {
                 string[] attachList;
                 stepDef.ObjectsToAttach.TryGetValue(floorKey, out attachList);
-                if (attachList != null)
+                // A room without its Good layer gets them when Init loads that layer.
+                if (attachList != null && GoodRoot != null)
                 {
-                    // GoodRoot is assigned only when the Good layer was loaded in Init.
                     questDef.AttachQuestObjects(GoodRoot, attachList);
                 }
             }

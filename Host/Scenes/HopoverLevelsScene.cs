@@ -56,7 +56,7 @@ namespace Host.Scenes
             handler.crownPrefab = Driver.Prefab("Hopover/Crown").GetComponent<tk2dSprite>();
             ViewBuilder.Fill(handler);
 
-            ViewBuilder.View<ShopViewHandler>(typeof(ShopView), false);
+            Shop.Add(); // the shop and the special offer (issue 15)
             ViewBuilder.View<MessageViewHandler>(typeof(MessageView), false);
             Emitter();
         }

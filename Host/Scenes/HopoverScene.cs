@@ -36,7 +36,7 @@ namespace Host.Scenes
             Victory();
             ViewBuilder.View<OneMoreViewHandler>(typeof(OneMoreView), false);
             ViewBuilder.View<RateUsViewHandler>(typeof(RateUsView), false);
-            ViewBuilder.View<ShopViewHandler>(typeof(ShopView), false);
+            Shop.Add(); // the shop and the special offer (issue 15)
             ViewBuilder.View<MessageViewHandler>(typeof(MessageView), false);
             HopoverLevelsScene.Emitter();
         }

@@ -28,6 +28,9 @@ namespace Host.Scenes
             { "RocketBasketMechanicNode.Token", "RocketBasket" }, { "BugsMechanicNode.Token", "BugsJarToken" },
         };
 
+        // CellMechanicNode.Boosters in GetBoosterByKey's order.
+        private static readonly string[] BoosterKeys = { "Bombs", "Rainbow", "RainbowBomb", "Boosters3" };
+
         // The sprite names the board's pieces show (SimpleToken picks its colour's one by name).
         private static readonly string[] SpriteNames =
             { "NewTokenRed", "NewTokenGreen", "NewTokenBlue", "NewTokenPurple", "NewTokenYellow", "NewTokenOrange" };
@@ -82,15 +85,20 @@ namespace Host.Scenes
                 var t = f.FieldType;
                 var where = node.GetType().Name + "." + f.Name;
                 if (t.IsArray && t.GetElementType() == typeof(Transform))
-                    f.SetValue(node, Enumerable.Range(0, 4).Select(i => Part(where + i, typeof(Transform)).transform).ToArray());
+                    f.SetValue(node, Enumerable.Range(0, 4).Select(i => Part(where + i, typeof(Transform),
+                        f.Name == "Boosters" ? BoosterKeys[i] : null).transform).ToArray());
                 else if (typeof(AbstractToken).IsAssignableFrom(t))
                     f.SetValue(node, Token(TokenType(node.GetType(), f)));
+                else if (t == typeof(Transform) && f.Name == "Lilly") // its behaviour holds the pad's closed level
+                    f.SetValue(node, Part(where, typeof(MeldeFen.Match3.Code.Mechanic.Behaviour.LillyController), f.Name).transform);
+                else if (t == typeof(Transform) && f.Name == "Text") // a cell's label (TopCoverCellIntMechanic)
+                    f.SetValue(node, Part(where, typeof(TMPro.TextMeshPro), f.Name).transform);
                 else if (t == typeof(Transform) && f.Name == "Cell")
-                    f.SetValue(node, Part(where, typeof(CellController)).transform);
+                    f.SetValue(node, Part(where, typeof(CellController), null).transform);
                 else if (t == typeof(GameObject))
-                    f.SetValue(node, Part(where, t));
+                    f.SetValue(node, Part(where, t, f.Name));
                 else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
-                    f.SetValue(node, Part(where, t).GetComponent(t));
+                    f.SetValue(node, Part(where, t, f.Name).GetComponent(t));
                 else if (typeof(UnityEngine.Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
                     f.SetValue(node, Activator.CreateInstance(t));
             }
@@ -117,20 +125,40 @@ namespace Host.Scenes
             {
                 var token = (AbstractToken)go.AddComponent(t);
                 token.sprite = Sprite(ViewBuilder.Child(go.transform, "Scaler").transform, "Sprite");
+                // The parts a token's toolbar tile view finds by name (TrayToken, BoomBox: the level editor's toolbar).
+                if (t.GetMethod("UpdateToolbarTile", BindingFlags.NonPublic | BindingFlags.Instance) != null)
+                {
+                    ViewBuilder.Child(go.transform, "Counter");
+                    var bg = Sprite(go.transform, "Bg").transform;
+                    ViewBuilder.Child(bg, "Front");
+                    ViewBuilder.Child(bg, "Colors");
+                }
                 ViewBuilder.Fill(token);
             });
             return Driver.Prefab(path).GetComponent<AbstractToken>();
         }
 
-        // A part's prefab (no picture): a sprite with a particle system on it and on a child, and the component asked for.
-        private static GameObject Part(string name, Type t)
+        // A part's prefab: a sprite (showing the picture named, if any: not the board's cells and borders), a particle
+        // system on it and on a child, and the component asked for.
+        private static GameObject Part(string name, Type t, string picture)
         {
             var path = "M3Parts/" + name;
             if (Registered.Add(path)) Driver.RegisterPrefab(path, go =>
             {
-                go.AddComponent<tk2dSprite>();
+                var sprite = go.AddComponent<tk2dSprite>();
+                if (picture != null) Show(sprite, picture);
                 go.AddComponent<ParticleSystem>();
                 ViewBuilder.Child(go.transform, "Sprite").AddComponent<tk2dSprite>().gameObject.AddComponent<ParticleSystem>();
+                // The parts a mark's editor and toolbar view finds by name (NotEditorUITechUtils.UpdateTokenPartView).
+                foreach (var part in new[] { "Center", "Text", "Arrow" })
+                    ViewBuilder.Child(go.transform, part).AddComponent<tk2dSprite>();
+                ViewBuilder.Child(go.transform, "Blanket").AddComponent<SpriteRenderer>(); // a top cover's (TopCoverCellIntMechanic)
+                if (name.StartsWith("CellDividersMechanicNode.")) // a divider's pieces (CellDividersMechanic.AddBorderObject)
+                {
+                    var pieces = ViewBuilder.Child(go.transform.Find("Center"), "New").transform;
+                    ViewBuilder.Child(pieces, "Divider").AddComponent<tk2dSprite>();
+                    ViewBuilder.Child(pieces, "Shadow").AddComponent<tk2dSprite>();
+                }
                 if (t == typeof(CellController))
                 {
                     var cell = go.AddComponent<CellController>();
@@ -150,8 +178,22 @@ namespace Host.Scenes
         private static tk2dSprite Sprite(Transform parent, string name)
         {
             var sprite = ViewBuilder.Child(parent, name).AddComponent<tk2dSprite>();
-            sprite.Collection = Driver.Prefab("M3Sprites").GetComponent<tk2dSpriteCollectionData>();
+            sprite.Collection = Pictures;
             return sprite;
+        }
+
+        private static tk2dSpriteCollectionData Pictures => Driver.Prefab("M3Sprites").GetComponent<tk2dSpriteCollectionData>();
+
+        // Shows the picture named on the sprite (the host's `show` prints it).
+        public static void Show(tk2dBaseSprite sprite, string picture) => sprite.SetSprite(Pictures, Picture(picture));
+
+        // The picture's id in the shared collection, added on first use.
+        private static int Picture(string name)
+        {
+            var id = Pictures.GetSpriteIdByName(name);
+            if (id >= 0) return id;
+            Pictures.spriteDefinitions = Pictures.spriteDefinitions.Append(new tk2dSpriteDefinition { name = name }).ToArray();
+            return Pictures.spriteDefinitions.Length - 1;
         }
     }
 }

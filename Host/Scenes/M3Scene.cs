@@ -3,6 +3,7 @@
 using System;
 using System.Linq;
 using Assets.Scripts.View;
+using Assets.TK2DEasyBinding.Bindings;
 using Fx;
 using PathologicalGames;
 using Items.Common;
@@ -41,12 +42,14 @@ namespace Host.Scenes
             ViewBuilder.Child(board.Pickaxe.transform, "Center").AddComponent<tk2dSprite>();
             board.transform.Find("Rainbow").gameObject.AddComponent<tk2dUIProgressBar>();
 
-            var start = ViewBuilder.View<M3StartViewHandler>(typeof(M3StartView), false, lists: new[] { ("Boosters", wrapped) });
+            // The lives buttons and the lucky box button are their keys' buttons (shown and hidden by the handler).
+            var start = ViewBuilder.View<M3StartViewHandler>(typeof(M3StartView), false, lists: new[] { ("Boosters", wrapped) },
+                same: new[] { ("addLivesButton", "AddLives"), ("restoreLifeButton", "RestoreLife"), ("DLSButton", "OpenDSLView") });
+            start.transform.Find("OpenDSLView").name = "DLSButton";
             Paths(start.transform, "UpperLeft/LifeBlock", "UpperRight/Resources", "BottomRight/ShopButton",
                 "BottomRight/SpecialOfferButton", "BottomLeft/DLSButton");
             start.TargetItems.Prefab = TargetItem();
             Challenges.AddToM3Scene(start); // the crown, wins and mountain events of the start view
-            Shop.Add(start.transform.Find("BottomRight/ShopButton")); // the shop, its button and the special offer (issue 15)
 
             ViewBuilder.View<M3BoosterPurchaseViewHandler>(typeof(M3BoosterPurchaseView), false);
             ViewBuilder.View<M3ChooseCellViewHandler>(typeof(M3ChooseCellView), false);
@@ -56,6 +59,7 @@ namespace Host.Scenes
             ViewBuilder.View<M3TryAgainViewHandler>(typeof(M3TryAgainView), false);
             ViewBuilder.View<BoardResourcesViewHandler>(typeof(BoardResourcesView), false);
             ViewBuilder.View<MessageViewHandler>(typeof(MessageView), false);
+            Shop.Add(start.transform.Find("BottomRight/ShopButton")); // the shop, its button and the special offer (issue 15)
 
             var pause = ViewBuilder.View<PauseViewHandler>(typeof(PauseView), false);
             Paths(pause.transform, "BlackBG", "UpperLeft/ResumeButton");
@@ -71,9 +75,16 @@ namespace Host.Scenes
             pool.AddComponent<SharedPool>().Pool = pool.AddComponent<SpawnPool>();
 
             var dls = ViewBuilder.View<M3DSLViewHandler>(typeof(M3DSLView), false);
+            ViewBuilder.Fill(dls.Chest);
+            M3Pieces.Show(dls.Chest.Sprite, "Chest");
             dls.List = typeof(DLSProduct).Assembly.GetTypes()
                 .Where(t => typeof(DLSProduct).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(DLSList))
-                .Select(t => Prefab("DLS/" + t.Name, go => go.AddComponent(t)).GetComponent<DLSProduct>()).ToList();
+                .Select(t => Prefab("DLS/" + t.Name, go =>
+                {
+                    go.AddComponent(t);
+                    M3Pieces.Show(go.AddComponent<tk2dSprite>(), t.Name); // the prize's picture
+                    Paths(go.transform, "Counter/Text")[0].gameObject.AddComponent<TextMeshPro>();
+                }).GetComponent<DLSProduct>()).ToList();
         }
 
         // Objects at paths under root: an existing direct child with the last name moves there, else a new one.
@@ -99,13 +110,17 @@ namespace Host.Scenes
             return Driver.Prefab(path);
         }
 
-        // A wrapped-item list's item (LibWrappedItems): Text, IsChecked, OnClick and the picture's pivot "Sprite".
+        // A wrapped-item list's item (LibWrappedItems): the item is the button (OnClick), with Text, IsChecked and the
+        // picture's pivot "Sprite" (so `click <picture>` finds it).
         private static GameObject WrappedItem()
         {
             return Prefab("M3WrappedItem", go =>
             {
                 go.AddComponent<tk2dUILayout>();
-                foreach (var key in new[] { "Text", "IsChecked", "OnClick" }) ViewBuilder.Key(go.transform, key);
+                go.AddComponent<tk2dOnClickBinding>().Path = "OnClick";
+                go.AddComponent<tk2dUIItem>();
+                ViewBuilder.Key(go.transform, "Text");
+                M3Pieces.Show(ViewBuilder.Key(go.transform, "IsChecked").GetComponent<tk2dSprite>(), "Checked");
                 ViewBuilder.Child(go.transform, "Sprite");
             });
         }
@@ -118,6 +133,7 @@ namespace Host.Scenes
                 var item = go.AddComponent<TargetItemController>();
                 item.Text = ViewBuilder.Child(go.transform, "Text").AddComponent<TextMeshPro>();
                 item.Checked = ViewBuilder.Child(go.transform, "Checked");
+                M3Pieces.Show(item.Checked.AddComponent<tk2dSprite>(), "Checked");
                 ViewBuilder.Child(go.transform, "Sprite");
             }).GetComponent<TargetItemController>();
         }

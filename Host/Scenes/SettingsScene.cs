@@ -21,6 +21,7 @@ namespace Host.Scenes
             var settings = ViewBuilder.View<SettingsViewHandler>(typeof(SettingsView), true, ui,
                 same: new[] { ("AchievmentButton", "AchievmentsButton") });
             ViewBuilder.Child(settings.transform, "DevTestButton").AddComponent<tk2dUIItem>();
+            ViewBuilder.Key(settings.transform, "TitleVM.ShareTheGame"); // the settings' share button shares the title's key
 
             // Its [BindingValue] reads "PauseView", a label only: the view is found by "LanguageSelectView.IsVisible".
             var languages = ViewBuilder.View<LanguageSelectViewHandler>(typeof(LanguageSelectView), false, ui,

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.View;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using View.M3;
 using View.M3.DLS;
 using View.M3.Items;
@@ -58,6 +59,9 @@ namespace Host.Scenes
             }).GetComponent<SaleBonusItem>();
 
             if (shopButton != null) ViewBuilder.Key(shopButton, "LevelsView.OpenShop");
+            // A purchase's flying hints end by refreshing the board's counters: a closed one where the scene has none.
+            if (Object.FindObjectsOfType<BoardResourcesViewHandler>(true).Length == 0)
+                ViewBuilder.View<BoardResourcesViewHandler>(typeof(BoardResourcesView), false);
         }
 
         // A lot: its body and picture, the button (a price, or a coin price on the coins face), the free gift's timer,

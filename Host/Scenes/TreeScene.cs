@@ -47,6 +47,7 @@ namespace Host.Scenes
             Game2048.AddLauncher(); // the 2048 button in the title's challenge row, when its rules hold
             Challenges.Register(); // the mountain event's button in the same row, while it runs
         }
+
         // ---- The tree (issue 17) ----
         // TreeView over the tree's scroll area. TreeController builds the floors of Tree.TreeDescriptors in its content;
         // their rooms load their Good and Bad layers from the room nodes (Resources prefabs named like their classes, the

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Analytics;
 using Assets.MeldeFen.Common.Utils;
 using Assets.Scripts;
@@ -516,8 +517,9 @@ namespace State
             if (String.IsNullOrEmpty(regionalPrice))
             {
                 // When the store gives no localised price, the shop's dummy price for the matching
-                // sku is shown instead.
-                return Assets.Scripts.View.ShopViewHandler.items.Find(data => productId.Equals(data.skuId)).dummyPrice;
+                // sku is shown instead, or for a special offer's sku its dollar price.
+                var item = Assets.Scripts.View.ShopViewHandler.items.Find(data => productId.Equals(data.skuId));
+                return item != null ? item.dummyPrice : "$" + SpecialOfferViewHandler.Offers.Values.First(data => productId.Equals(data.skuId)).newDummyDollarPrice;
             }
             else
             {

@@ -535,7 +535,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             foreach (var g in all) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
-            foreach (var p in prefabs.Values) foreach (var x in Subtree(p, false)) { x.destroyed = true; foreach (var c in x.components) c.destroyed = true; }
+            // Prefabs are assets: dropped from the cache (rebuilt on next use) but not destroyed, as code's statics may hold them.
             all.Clear(); roots.Clear(); prefabs.Clear(); coroutines.Clear(); invokes.Clear(); webOps.Clear(); pendingDestroy.Clear();
             pendingScene = null; pendingSceneOp = null; activeScene = "";
             frameCount = 0; time = unscaledTime = fixedTime = 0;

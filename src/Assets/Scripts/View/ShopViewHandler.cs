@@ -177,7 +177,7 @@ namespace Assets.Scripts.View {
         /// and OnPurchaseDone take the single-list branch, which needs _itemsBinding.
         /// </summary>
         private bool ENABLE_2_PAGES_SHOP = false;
-        public void Open(bool closeWhenDone, bool showAdsWhenClose = false) {
+        public void Open(bool closeWhenDone = false, bool showAdsWhenClose = false) { // also serves Open(), as LevelsViewHandler calls it
             ENABLE_2_PAGES_SHOP = true;
             _shopViewBehaviour = SceneManager.GetActiveScene().name.Equals("HopoverScene") ? new HopoverShopViewBehaviour() : new LevelsShopViewBehaviour() as IShopViewBehaviour;
             AdMob.Instance.HideBanner();

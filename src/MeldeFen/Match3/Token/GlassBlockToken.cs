@@ -91,12 +91,12 @@ namespace MeldeFen.Match3.Token
 
 
         /// <summary>
-        /// The cell can be missing while the token is not yet placed, so the lookup is guarded
+        /// The cell (or, before the first level loads, the board) can be missing while the token is not yet placed, so the lookup is guarded
         /// before the water and lily pad are redrawn.
         /// </summary>
         private void UpdateVisual(bool isupdateself, bool isupdatearound, RectPoint[] points)
         {
-            if (Core.Cells.ContainsKey(Point))
+            if (Core.Cells != null && Core.Cells.ContainsKey(Point))
             {
                 M3Core.Instance.UpdateWater();
                 Core.Cells[Point].UpdateLillyPad();

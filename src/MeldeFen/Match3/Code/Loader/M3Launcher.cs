@@ -55,6 +55,8 @@ namespace MeldeFen.Match3.Code.Loader
             core.Gravity = new M3Gravity(core);
             core.Scanner = new M3Scanner(core);
             core.PiggyBankController = PiggyBank;
+            // The toolbar that M3UIController.Start builds puts cell marks through the board's cells.
+            core.EditorUtils.LoadPuzzle(PuzzleName);
         }
 
         /// <summary>

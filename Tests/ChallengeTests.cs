@@ -1,0 +1,381 @@
+// The challenges (issue 16) through the program as the host builds it: the crown and the wins events of the match-3
+// start view, the mountain event of the title's challenge row; and their rules (when each starts and ends, what a win
+// and a loss do). Each test starts on a save it wrote, with the event's dates already stored; where an event is to
+// start, the remote config's server (remote_config.json in the web folder) has it on, as for the players it is on for.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Assets.MeldeFen.Common.Utils;
+using Assets.Scripts.Domain;
+using Assets.Scripts.Json;
+using Assets.Scripts.View.VictoryViewBehaviour;
+using Gamelogic.Grids;
+using MeldeFen.Match3.Code.Token;
+using MeldeFen.Match3.Mechanic.Token.ColoredRockets;
+using MeldeFen.Match3.Token;
+using State;
+using UnityEngine;
+using View.Challenge;
+using View.PauseViewBahaviour;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    public class ChallengeTests
+    {
+        private const string CrownButton = "M3StartView/Center/CrownButton";
+        private const string LevelsButton = "M3StartView/Center/LevelsButton";
+        private const string MountainButton = "TitleView/challengeButtons/MountainButton(Clone)";
+        private const string Mountain = "M3MountainMode/M3MountainView";
+
+        private static JsonSave Save => StateHolder.Instance.Save;
+        private static M3Core Core => Object.FindObjectOfType<M3Core>();
+        private static bool Shows(string line) => Game.Shown().Contains(line);
+
+        private static JsonChallenge Running(string name, double hoursLeft, int won, int lives = 0) => new JsonChallenge
+        {
+            Name = name, TillDate = DateTime.UtcNow.AddHours(hoursLeft), lives = lives, lastSpentLifeDate = DateTime.UtcNow,
+            Args = new JsonArgs { ints = { { "won", won } } }
+        };
+
+        // A start is a new process: the game's plain singletons, whose events the challenges subscribe to, begin anew
+        // rather than keep the handlers of a former test's objects (the engine's reset destroys them without messages).
+        private class FreshVictory : SimpleSingleton<M3VictoryViewBehavior> { public static void Clear() => instance = null; }
+        private class FreshPause : SimpleSingleton<M3PauseViewBehaviour> { public static void Clear() => instance = null; }
+
+        // The program started at a scene on a save written first; its web folder holds the remote config's answer.
+        private static void Open(string scene, JsonSave save, bool remoteOn = false)
+        {
+            FreshVictory.Clear();
+            FreshPause.Clear();
+            var folder = Game.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "save.json"), FileUtils_M3Core.Serialize(save));
+            if (remoteOn)
+                File.WriteAllText(Path.Combine(folder, "remote_config.json"),
+                    "{\"ENABLE_CROWN_CHALLENGE\": true, \"ENABLE_LEVELS_CHALLENGE\": true, \"ENABLE_MOUNTAIN_CHALLENGE\": true}");
+            var web = Environment.GetEnvironmentVariable("BLACKIES_WEB");
+            Environment.SetEnvironmentVariable("BLACKIES_WEB", folder);
+            try { Game.Start(scene, folder); }
+            finally { Environment.SetEnvironmentVariable("BLACKIES_WEB", web); }
+        }
+
+        // Starts the level on the start view (unless started) and plays it as a player would, each time dragging the swap
+        // that lines up the most tokens of the colour asked for (level 1: collect red), until the victory view shows.
+        private static void PlayToWin(bool started = false, TokenColor colour = TokenColor.Red)
+        {
+            if (!started) Game.Do("click M3StartView.Click");
+            Game.Do("wait 2");
+            for (int i = 0; i < 20 && !Shows("VictoryView"); i++)
+            {
+                var c = Core.tokens.Where(kv => kv.Value is SimpleToken).ToDictionary(kv => kv.Key, kv => kv.Value.Color);
+                var swap = (from a in c.Keys
+                    from d in new[] { new RectPoint(1, 0), new RectPoint(0, 1) }
+                    where c.ContainsKey(a + d) && c[a] != c[a + d]
+                    let m = Lined(c, a, a + d) where m.hit.Count > 0
+                    orderby m.hit.Count(q => m.after[q] == colour) descending, m.hit.Count descending
+                    select (a, b: a + d)).First();
+                var origin = Camera.main.ScreenToWorldPoint(Vector3.zero);
+                Vector3 s = Core.Cells[swap.a].transform.position - origin, t = Core.Cells[swap.b].transform.position - origin;
+                Game.Do(FormattableString.Invariant($"drag {s.x} {s.y} {t.x} {t.y}"));
+                Game.Do("wait 3");
+            }
+            Assert.True(Shows("VictoryView"), "the level was not won");
+        }
+
+        // The cells a swap of a and b lines up by three or more, and the colours after it.
+        private static (HashSet<RectPoint> hit, Dictionary<RectPoint, TokenColor> after) Lined(
+            Dictionary<RectPoint, TokenColor> colours, RectPoint a, RectPoint b)
+        {
+            var c = new Dictionary<RectPoint, TokenColor>(colours);
+            (c[a], c[b]) = (c[b], c[a]);
+            var hit = new HashSet<RectPoint>();
+            foreach (var p in new[] { a, b })
+                foreach (var d in new[] { new RectPoint(1, 0), new RectPoint(0, 1) })
+                {
+                    var line = new List<RectPoint> { p };
+                    for (var q = p + d; c.TryGetValue(q, out var k) && k == c[p]; q += d) line.Add(q);
+                    for (var q = p - d; c.TryGetValue(q, out var k) && k == c[p]; q -= d) line.Add(q);
+                    if (line.Count >= 3) hit.UnionWith(line);
+                }
+            return (hit, c);
+        }
+
+        private static void WinAndGoOn()
+        {
+            PlayToWin();
+            Game.Do("click VictoryView.Click");
+            Game.Do("wait 2");
+        }
+
+        private static int Won(JsonChallenge challenge) => challenge.Args.ints["won"];
+
+        // The events' times are the real clock's (DateTime.UtcNow): waits until it is past the end, then runs a second.
+        private static void PassRealTime(DateTime till)
+        {
+            var left = till - DateTime.UtcNow;
+            if (left > TimeSpan.Zero) Thread.Sleep(left + TimeSpan.FromMilliseconds(200));
+            Game.Do("wait 1");
+        }
+
+        // ---- The crown event ----
+
+        [Fact]
+        public void CrownChallengeShowsItsTimeAndRulesAndAWinEarnsACrownThatAddsABooster()
+        {
+            Open("M3Scene", new JsonSave { currentM3Puzzle = 1, CurrentChallenge = Running("CrownChallenge", 3, 0) });
+            Assert.Contains(CrownButton + "/Text \"Won: 0\"", Game.Shown());
+            Assert.Contains(Game.Shown(), l => l.StartsWith(CrownButton + "/Time \"2:59:"));
+
+            Game.Do("click " + CrownButton);
+            var rules = Game.Shown().Where(l => l.StartsWith("[CrownChallenge]*mono/CrownRulesView/Items/")).ToList();
+            Assert.Equal(new[] { "[Crown1]", "[BombMatch5]", "[Crown2]", "[RainbowToken]", "[Crown3]", "[SmartRocketPackToken]" },
+                rules.Select(l => l.Substring(l.LastIndexOf('['))));
+            Game.Do("click [CrownChallenge]*mono/CrownRulesView/OkButton");
+
+            WinAndGoOn();
+            Assert.Contains("[CrownChallenge]*mono/NewCrownView/Crown [Crown1]", Game.Shown());
+            Assert.Equal(1, Won(Save.CurrentChallenge));
+            Game.Do("click [CrownChallenge]*mono/NewCrownView/OkButton");
+            Assert.Contains(CrownButton + "/Text \"Won: 1\"", Game.Shown());
+            Assert.Contains("M3StartView/levelTitle \"Level 2\"", Game.Shown());
+
+            Game.Do("click M3StartView.Click");
+            Game.Do("wait 8");
+            Assert.Single(Core.tokens.Values, t => t is BombMatch5);
+        }
+
+        [Fact]
+        public void GivingUpOutOfMovesWarnsFirstThenLosesTheCrowns()
+        {
+            Open("M3Scene", new JsonSave { currentM3Puzzle = 1, CurrentChallenge = Running("CrownChallenge", 3, 2) });
+            Game.Do("click M3StartView.Click");
+            Game.Do("wait 2");
+            Core.UIController.OnOutOfMoves(); // what the board calls when the moves run out
+            Game.Do("wait 1");
+            Game.Do("click M3OutOfMovesView.Exit");
+            Assert.Contains("[CrownChallenge]*mono/CrownWarning/Sprite [Crown2]", Game.Shown());
+            Assert.Equal(2, Won(Save.CurrentChallenge));
+
+            Game.Do("click M3OutOfMovesView.Exit");
+            Assert.Equal(0, Won(Save.CurrentChallenge));
+            Assert.True(Shows("M3TryAgainView"));
+        }
+
+        [Fact]
+        public void ThreeCrownsAddThreeBoostersAndAFurtherWinKeepsThree()
+        {
+            Open("M3Scene", new JsonSave { currentM3Puzzle = 1, CurrentChallenge = Running("CrownChallenge", 3, 3) });
+            Game.Do("click M3StartView.Click");
+            Game.Do("wait 2"); // the boosters have flown in (later, the board may match them away)
+            var added = Core.tokens.Values.Select(t => t.GetType()).Where(t => t != typeof(SimpleToken)).OrderBy(t => t.Name);
+            Assert.Equal(new[] { typeof(BombMatch5), typeof(RainbowToken), typeof(SmartRocketPackToken) }, added);
+            Core.UIController.OnWin(); // the board's win, as the level being won calls it
+            Game.Do("wait 2");
+            Game.Do("click VictoryView.Click");
+            Game.Do("wait 2");
+            Assert.False(Shows("[CrownChallenge]*mono/NewCrownView/OkButton (button)"));
+            Assert.Contains(CrownButton + "/Text \"Won: 3\"", Game.Shown());
+            Assert.Equal(3, Won(Save.CurrentChallenge));
+        }
+
+        [Fact]
+        public void TheCrownEventEndsWhenItsTimeRunsOutAndTheNextWaitCountsFromItsEnd()
+        {
+            var challenge = Running("CrownChallenge", 4 / 3600.0, 1);
+            Open("M3Scene", new JsonSave { currentM3Puzzle = 1, CurrentChallenge = challenge });
+            Assert.True(Shows(CrownButton + " (button)"));
+            PassRealTime(challenge.TillDate);
+            Assert.False(Shows(CrownButton + " (button)"));
+            Assert.Null(Save.CurrentChallenge);
+            Assert.Equal(challenge.TillDate, Save.lastCrownChallengeDate);
+        }
+
+        // A new crown event starts on the start view above level 50, seven days after the last one ended, when the
+        // remote config has it on; it runs four hours. (Puzzles past 5 are not in the data, so the start view goes
+        // back to the tree afterwards: the save is what counts here.)
+        [Theory]
+        [InlineData(51, 7, true, true)]
+        [InlineData(50, 7, true, false)]
+        [InlineData(51, 6, true, false)]
+        [InlineData(51, 7, false, false)]
+        public void ACrownEventStartsAboveLevel50SevenDaysAfterTheLast(int level, int daysAgo, bool remoteOn, bool starts)
+        {
+            Open("M3Scene", new JsonSave { currentM3Puzzle = level, lastCrownChallengeDate = DateTime.UtcNow.AddDays(-daysAgo) }, remoteOn);
+            Assert.Equal(starts, Save.CurrentChallenge != null);
+            if (!starts) return;
+            Assert.InRange((Save.CurrentChallenge.TillDate - DateTime.UtcNow).TotalHours, 3.9, 4);
+            Assert.Equal(Save.CurrentChallenge.TillDate, Save.lastCrownChallengeDate);
+        }
+
+        [Fact]
+        public void AnEventThatEndedWhileAwayIsOverAtItsEndAndStartsNoNewOne()
+        {
+            var crown = Running("CrownChallenge", -1, 2);
+            var levels = Running("LevelsChallenge", -1, 2);
+            Open("M3Scene", new JsonSave { currentM3Puzzle = 51, CurrentChallenge = crown, CurrentChallenge2 = levels }, true);
+            Assert.Equal(crown.TillDate, Save.lastCrownChallengeDate);
+            Assert.Equal(levels.TillDate, Save.lastLevelsChallengeDate);
+            // Left in their slots, no longer loaded, and no new ones: the wait counts from their ends.
+            Assert.Equal(crown.TillDate, Save.CurrentChallenge.TillDate);
+            Assert.Equal(levels.TillDate, Save.CurrentChallenge2.TillDate);
+        }
+
+        // ---- The wins event ----
+
+        [Fact]
+        public void LevelsChallengeShowsItsTimeAndRulesAndTheThirdWinGivesTheFirstChest()
+        {
+            Open("M3Scene", new JsonSave { currentM3Puzzle = 1, CurrentChallenge2 = Running("LevelsChallenge", 30, 2) });
+            Assert.Contains(Game.Shown(), l => l.StartsWith(LevelsButton + "/Time \"29:59:"));
+            const string view = "[LevelsChallenge]*mono/WinLevelsChallengeView";
+
+            Game.Do("click " + LevelsButton);
+            Assert.Contains(view + "/Rules [LevelsChallengeRules]", Game.Shown());
+            Assert.Equal(new[] { "\"2/3\"", "\"2/6\"", "\"2/10\"" },
+                Game.Shown().Where(l => l.Contains("/Wins ")).Select(l => l.Substring(l.IndexOf('"'))));
+            Game.Do("click " + view + "/CloseButton");
+
+            var coins = Save.coins;
+            WinAndGoOn();
+            Assert.False(Shows(view + "/Rules [LevelsChallengeRules]"));
+            Assert.Contains(view + "/WonText \"3\"", Game.Shown());
+            Assert.Equal(3, Won(Save.CurrentChallenge2));
+            Assert.Equal(coins + 10 + 50, Save.coins); // the level's reward and the first chest's
+
+            Game.Do("click " + view + "/ChestSlots/ChestSlot(Clone)");
+            Assert.Contains(view + "/ChestSlots/ChestSlot(Clone)/Content/Chest1(Clone) [DLSCoins50]", Game.Shown());
+            Game.Do("click " + view + "/OkButton");
+            Assert.Contains("M3StartView/levelTitle \"Level 2\"", Game.Shown());
+        }
+
+        // The second chest (100 coins and a rainbow) is given on the sixth win only.
+        [Theory]
+        [InlineData(5, 4)]
+        [InlineData(6, 3)]
+        public void AChestIsGivenOnlyOnTheWinThatReachesIt(int wonBefore, int rainbows)
+        {
+            Open("M3Scene", new JsonSave { currentM3Puzzle = 1, CurrentChallenge2 = Running("LevelsChallenge", 30, wonBefore) });
+            WinAndGoOn();
+            Assert.Equal(wonBefore + 1, Won(Save.CurrentChallenge2));
+            Assert.Equal(rainbows, Save.Boosters["Rainbow"]);
+        }
+
+        // The event ends on the start view once the last chest's ten wins are reached, or when its time runs out.
+        [Theory]
+        [InlineData(10, 30 * 3600)]
+        [InlineData(2, 4)]
+        public void TheWinsEventEndsAtTheLastChestOrWhenItsTimeRunsOut(int won, int secondsLeft)
+        {
+            var challenge = Running("LevelsChallenge", secondsLeft / 3600.0, won);
+            Open("M3Scene", new JsonSave { currentM3Puzzle = 1, CurrentChallenge2 = challenge });
+            PassRealTime(won < 10 ? challenge.TillDate : DateTime.UtcNow);
+            Game.Do("wait 2");
+            Assert.False(Shows(LevelsButton + " [Chest] (button)"));
+            Assert.Null(Save.CurrentChallenge2);
+            Assert.Equal(challenge.TillDate, Save.lastLevelsChallengeDate);
+        }
+
+        [Theory]
+        [InlineData(41, 3, true)]
+        [InlineData(40, 3, false)]
+        [InlineData(41, 2, false)]
+        public void AWinsEventStartsAboveLevel40ThreeDaysAfterTheLastForTwoDays(int level, int daysAgo, bool starts)
+        {
+            Open("M3Scene", new JsonSave { currentM3Puzzle = level, lastLevelsChallengeDate = DateTime.UtcNow.AddDays(-daysAgo) }, true);
+            Assert.Equal(starts, Save.CurrentChallenge2 != null);
+            if (!starts) return;
+            Assert.InRange((Save.CurrentChallenge2.TillDate - DateTime.UtcNow).TotalHours, 47.9, 48);
+            Assert.Equal(Save.CurrentChallenge2.TillDate, Save.lastLevelsChallengeDate);
+        }
+
+        // ---- The mountain event ----
+
+        [Fact]
+        public void MountainChallengeStartsFromTheTitleAndPlaysOnItsOwnLives()
+        {
+            Open("TreeScene", new JsonSave { currentM3Puzzle = 1, CurrentChallenge3 = Running("MountainChallenge", 50, 0, 5) });
+            Game.Do("click " + MountainButton);
+            Game.Do("wait 1");
+            Assert.Contains(Mountain + "/LivesText \"5\"", Game.Shown());
+            Assert.Contains(Mountain + "/WonText \"0\"", Game.Shown());
+            Assert.Contains(Game.Shown(), l => l.StartsWith(Mountain + "/TimeText \"49:59:"));
+
+            Game.Do("click " + Mountain + "/OkButton");
+            Game.Do("click M3StartView.Click");
+            Assert.Equal(4, Save.CurrentChallenge3.lives);
+            Assert.Equal(5, Save.lives);
+
+            PlayToWin(started: true);
+            Game.Do("click VictoryView.Click");
+            Game.Do("wait 2");
+            Assert.Contains(Mountain + "/LivesText \"5\"", Game.Shown());
+            Assert.Contains(Mountain + "/WonText \"1\"", Game.Shown());
+            Assert.Equal(5, Save.lives);
+
+            Game.Do("click " + Mountain + "/CloseButton");
+            Game.Do("wait 2");
+            Assert.True(Shows(MountainButton + " [Mountain] (button)"));
+            Assert.Null(StateHolder.Instance.intent);
+        }
+
+        [Fact]
+        public void ALostMountainGameKeepsItsLifeSpentAndWithNoneLeftOnlyTheMountainViewShows()
+        {
+            Open("TreeScene", new JsonSave { currentM3Puzzle = 1, CurrentChallenge3 = Running("MountainChallenge", 50, 0, 1) });
+            Game.Do("click " + MountainButton);
+            Game.Do("wait 1");
+            Game.Do("click " + Mountain + "/OkButton");
+            Game.Do("click M3StartView.Click");
+            Game.Do("wait 2");
+            Core.UIController.OnOutOfMoves();
+            Game.Do("wait 1");
+            Game.Do("click M3OutOfMovesView.Exit");
+            Game.Do("click M3TryAgainView.Click");
+            Assert.Contains(Mountain + "/LivesText \"0\"", Game.Shown());
+            Assert.Equal(0, Save.CurrentChallenge3.lives);
+
+            Game.Do("click " + Mountain + "/OkButton"); // no life: the view stays
+            Assert.True(Shows(Mountain + "/OkButton (button)"));
+            Assert.False(Shows("M3MountainMode/M3StartView/Click (button)"));
+        }
+
+        [Theory]
+        [InlineData(14, true)]
+        [InlineData(13, false)]
+        public void AMountainEventStartsFourteenDaysAfterTheLastForThreeDaysWithFiveLives(int daysAgo, bool starts)
+        {
+            Open("TreeScene", new JsonSave { currentM3Puzzle = 1, lastMountainChallengeDate = DateTime.UtcNow.AddDays(-daysAgo) }, true);
+            Assert.Equal(starts, Shows(MountainButton + " [Mountain] (button)"));
+            Assert.Equal(starts, Save.CurrentChallenge3 != null);
+            if (!starts) return;
+            Assert.Equal(5, Save.CurrentChallenge3.lives);
+            Assert.InRange((Save.CurrentChallenge3.TillDate - DateTime.UtcNow).TotalHours, 71.9, 72);
+            Assert.Equal(Save.CurrentChallenge3.TillDate, Save.lastMountainChallengeDate);
+        }
+
+        [Fact]
+        public void AnEndedMountainEventLeavesTheTitleAndTheNextWaitCountsFromItsEnd()
+        {
+            var challenge = Running("MountainChallenge", 4 / 3600.0, 0, 5);
+            Open("TreeScene", new JsonSave { currentM3Puzzle = 1, CurrentChallenge3 = challenge });
+            Assert.True(Shows(MountainButton + " [Mountain] (button)"));
+            PassRealTime(challenge.TillDate);
+            Assert.False(Shows(MountainButton + " [Mountain] (button)"));
+            Assert.Null(Save.CurrentChallenge3);
+            Assert.Equal(challenge.TillDate, Save.lastMountainChallengeDate);
+        }
+
+        [Fact]
+        public void MountainLivesComeBackOneEvery35MinutesWhileTheEventRuns()
+        {
+            var challenge = Running("MountainChallenge", 50, 0, 2);
+            var spent = challenge.lastSpentLifeDate = DateTime.UtcNow.AddMinutes(-71);
+            Open("TreeScene", new JsonSave { currentM3Puzzle = 1, CurrentChallenge3 = challenge });
+            Assert.Equal(4, Save.CurrentChallenge3.lives);
+            Assert.Equal(spent.AddMinutes(70), Save.CurrentChallenge3.lastSpentLifeDate);
+        }
+    }
+}
