@@ -24,9 +24,10 @@ namespace Tests
         public static string Start(string scene = "TreeScene", string folder = null)
         {
             folder ??= NewFolder();
-            // A new process starts with no Play Games session and no bundle kept in a static field.
+            // A new process starts with no Play Games session, no bundle kept in a static field and no tree lock.
             typeof(GooglePlayGames.PlayGamesPlatform).GetField("_instance", Hidden).SetValue(null, null);
             typeof(View.TitleViewHandler).GetField("hopoverBundle", Hidden).SetValue(null, null);
+            ((System.Collections.Generic.HashSet<object>)typeof(Tree.TreeView).GetField("locks", Hidden).GetValue(null)).Clear();
             Host.Program.Start(folder, scene);
             return folder;
         }
