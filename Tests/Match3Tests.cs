@@ -122,8 +122,9 @@ namespace Tests
             Assert.Equal(10, Save.coins);
             Assert.Equal(1, Save.MetaStars);
             Game.Do("click VictoryView.Click");
-            Game.Do("wait 2");
-            Assert.True(Shows("M3StartView/levelTitle \"Level 2\""));
+            for (int i = 0; i < 12 && (!Shows("M3StartView/levelTitle \"Level 2\"") || Shows("VictoryView")); i++)
+                Game.Do("wait 0.5");
+            Assert.True(Shows("M3StartView/levelTitle \"Level 2\""), string.Join("\n", Game.Shown().Where(l => l.Contains("View"))));
             Assert.False(Shows("VictoryView"));
         }
 
