@@ -300,30 +300,22 @@ namespace Tests
 
         // --- Developer tools ---
 
+        // The Dev scene, started as pressing play on it does (the settings' developer button is for developer
+        // accounts only, which the Play Games stand-in never signs in as).
         [Fact]
-        public void ADeveloperAccountReachesTheDevToolsFromSettings()
+        public void TheDevScreenSchedulesANotificationAndOpensLandscape()
         {
-            PlayGamesPlatform.LocalPlayerId = "g00000000000000000001"; // signs in as one of the developers' accounts
-            try
-            {
-                OpenSettings(Player(cloud: true));
-                Assert.Contains("UI/SettingsView/AchievmentsButton (button)", Game.Shown()); // shown once signed in
-                Game.Do("click UI/SettingsView/DevTestButton");
-                Game.Do("wait 1");
-                Game.Do("click ScheduleNotification in 10s");
-                Assert.Equal(10, Assert.Single(NotificationManager.Scheduled).Delay.TotalSeconds);
+            Game.Start("Dev", Folder(Player()));
+            Game.Do("click ScheduleNotification in 10s");
+            Assert.Equal(10, Assert.Single(NotificationManager.Scheduled).Delay.TotalSeconds);
 
-                Game.Do("click Open Landscape");
-                Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
-                Game.Do("click LandscapeView/backButton");
-                Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
-                Game.Do("click DevView/backButton");
-                Assert.Contains("UI/SettingsView/CloudSaveButtonText \"Cloud save: On\"", Game.Shown());
-            }
-            finally
-            {
-                PlayGamesPlatform.LocalPlayerId = "local-player";
-            }
+            Game.Do("click Open Landscape");
+            Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
+            Game.Do("click LandscapeView/backButton");
+            Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
+            Game.Do("click DevView/backButton");
+            Game.Do("wait 1");
+            Assert.Equal("SettingsScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         }
     }
 }

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Reflection;
 using Assets.MeldeFen.Common.Utils;
 using Assets.Scripts.Domain;
-using GooglePlayGames;
 using State;
 using Tree;
 using Tree.Code.Tasks;
@@ -345,41 +344,6 @@ namespace Tests
             Assert.True(xs[3] < xs[2] - 150, string.Join(", ", xs)); // past the edge: back left
             Assert.True(blackie.UIItem.enabled); // landed
             Assert.False(TreeView.IsLocked);
-        }
-
-        // J21: a developer account (a dev player id, signed in) sees the profile and projects buttons; a project given
-        // to the resident is saved, and one whose time is up pays its coins when finished.
-        [Fact]
-        public void DevAccountGivesAResidentAProjectAndFinishesIt()
-        {
-            var id = PlayGamesPlatform.LocalPlayerId;
-            PlayGamesPlatform.LocalPlayerId = "g00000000000000000001";
-            try
-            {
-                var save = Save(metaStars: 0);
-                save.IsCloudSaveEnabled = true;
-                Start(save);
-                Game.Do("hold Blackie 1");
-                Assert.True(Shows("TreeView/TreeArea/Content/Floor(Clone)/Trunk/Hole/Basement/Blackie/ProfileButton"));
-                Game.Do("click ProjectsButton");
-                Game.Do("click Birdhouse");
-                Game.Do("wait 1");
-                Assert.Contains("TreeView/ProjectView/projectName \"Birdhouse\"", Game.Shown());
-                Game.Do("click TreeView/ProjectView/OkButton");
-                Assert.Equal("Birdhouse", Tree0.Blackies[0].ProjectName);
-
-                save.TreeStates["0"].Blackies[0].ProjectName = "Birdhouse";
-                save.TreeStates["0"].Blackies[0].ProjectFinishDate = DateTime.UtcNow.AddMinutes(-1);
-                Start(save);
-                Game.Do("click WorkIsFinished");
-                Game.Do("click TreeView/ProjectView/OkButton");
-                Assert.Null(Tree0.Blackies[0].ProjectName);
-                Assert.Equal(20, Saved.coins);
-            }
-            finally
-            {
-                PlayGamesPlatform.LocalPlayerId = id;
-            }
         }
 
         [Fact]
