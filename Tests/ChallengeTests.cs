@@ -10,15 +10,12 @@ using System.Threading;
 using Assets.MeldeFen.Common.Utils;
 using Assets.Scripts.Domain;
 using Assets.Scripts.Json;
-using Assets.Scripts.View.VictoryViewBehaviour;
-using Gamelogic.Grids;
 using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Mechanic.Token.ColoredRockets;
 using MeldeFen.Match3.Token;
 using State;
 using UnityEngine;
 using View.Challenge;
-using View.PauseViewBahaviour;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -41,16 +38,9 @@ namespace Tests
             Args = new JsonArgs { ints = { { "won", won } } }
         };
 
-        // A start is a new process: the game's plain singletons, whose events the challenges subscribe to, begin anew
-        // rather than keep the handlers of a former test's objects (the engine's reset destroys them without messages).
-        private class FreshVictory : SimpleSingleton<M3VictoryViewBehavior> { public static void Clear() => instance = null; }
-        private class FreshPause : SimpleSingleton<M3PauseViewBehaviour> { public static void Clear() => instance = null; }
-
         // The program started at a scene on a save written first; its web folder holds the remote config's answer.
         private static void Open(string scene, JsonSave save, bool remoteOn = false)
         {
-            FreshVictory.Clear();
-            FreshPause.Clear();
             var folder = Game.NewFolder();
             File.WriteAllText(Path.Combine(folder, "save.json"), FileUtils_M3Core.Serialize(save));
             if (remoteOn)
@@ -62,50 +52,20 @@ namespace Tests
             finally { Environment.SetEnvironmentVariable("BLACKIES_WEB", web); }
         }
 
-        // Starts the level on the start view (unless started) and plays it as a player would, each time dragging the swap
-        // that lines up the most tokens of the colour asked for (level 1: collect red), until the victory view shows.
-        private static void PlayToWin(bool started = false, TokenColor colour = TokenColor.Red)
+        // Starts the level on the start view (unless started) and wins it: the board's win, as the level being won
+        // calls it (playing a level to its win is the match-3 tests' part); the victory view shows.
+        private static void Win(bool started = false)
         {
             if (!started) Game.Do("click M3StartView.Click");
             Game.Do("wait 2");
-            for (int i = 0; i < 20 && !Shows("VictoryView"); i++)
-            {
-                var c = Core.tokens.Where(kv => kv.Value is SimpleToken).ToDictionary(kv => kv.Key, kv => kv.Value.Color);
-                var swap = (from a in c.Keys
-                    from d in new[] { new RectPoint(1, 0), new RectPoint(0, 1) }
-                    where c.ContainsKey(a + d) && c[a] != c[a + d]
-                    let m = Lined(c, a, a + d) where m.hit.Count > 0
-                    orderby m.hit.Count(q => m.after[q] == colour) descending, m.hit.Count descending
-                    select (a, b: a + d)).First();
-                var origin = Camera.main.ScreenToWorldPoint(Vector3.zero);
-                Vector3 s = Core.Cells[swap.a].transform.position - origin, t = Core.Cells[swap.b].transform.position - origin;
-                Game.Do(FormattableString.Invariant($"drag {s.x} {s.y} {t.x} {t.y}"));
-                Game.Do("wait 3");
-            }
+            Core.UIController.OnWin();
+            Game.Do("wait 2");
             Assert.True(Shows("VictoryView"), "the level was not won");
-        }
-
-        // The cells a swap of a and b lines up by three or more, and the colours after it.
-        private static (HashSet<RectPoint> hit, Dictionary<RectPoint, TokenColor> after) Lined(
-            Dictionary<RectPoint, TokenColor> colours, RectPoint a, RectPoint b)
-        {
-            var c = new Dictionary<RectPoint, TokenColor>(colours);
-            (c[a], c[b]) = (c[b], c[a]);
-            var hit = new HashSet<RectPoint>();
-            foreach (var p in new[] { a, b })
-                foreach (var d in new[] { new RectPoint(1, 0), new RectPoint(0, 1) })
-                {
-                    var line = new List<RectPoint> { p };
-                    for (var q = p + d; c.TryGetValue(q, out var k) && k == c[p]; q += d) line.Add(q);
-                    for (var q = p - d; c.TryGetValue(q, out var k) && k == c[p]; q -= d) line.Add(q);
-                    if (line.Count >= 3) hit.UnionWith(line);
-                }
-            return (hit, c);
         }
 
         private static void WinAndGoOn()
         {
-            PlayToWin();
+            Win();
             Game.Do("click VictoryView.Click");
             Game.Do("wait 2");
         }
@@ -251,16 +211,17 @@ namespace Tests
             Assert.Contains("M3StartView/levelTitle \"Level 2\"", Game.Shown());
         }
 
-        // The second chest (100 coins and a rainbow) is given on the sixth win only.
-        [Theory]
-        [InlineData(5, 4)]
-        [InlineData(6, 3)]
-        public void AChestIsGivenOnlyOnTheWinThatReachesIt(int wonBefore, int rainbows)
+        // A chest is given only on the win that reaches it: the seventh, past the second chest (100 coins and a
+        // rainbow, on the sixth), gives none.
+        [Fact]
+        public void AWinThatReachesNoChestGivesNone()
         {
-            Open("M3Scene", new JsonSave { currentM3Puzzle = 1, CurrentChallenge2 = Running("LevelsChallenge", 30, wonBefore) });
+            Open("M3Scene", new JsonSave { currentM3Puzzle = 1, CurrentChallenge2 = Running("LevelsChallenge", 30, 6) });
+            var coins = Save.coins;
             WinAndGoOn();
-            Assert.Equal(wonBefore + 1, Won(Save.CurrentChallenge2));
-            Assert.Equal(rainbows, Save.Boosters["Rainbow"]);
+            Assert.Equal(7, Won(Save.CurrentChallenge2));
+            Assert.Equal(3, Save.Boosters["Rainbow"]);
+            Assert.Equal(coins + 10, Save.coins); // the level's reward only
         }
 
         // The event ends on the start view once the last chest's ten wins are reached, or when its time runs out.
@@ -308,7 +269,7 @@ namespace Tests
             Assert.Equal(4, Save.CurrentChallenge3.lives);
             Assert.Equal(5, Save.lives);
 
-            PlayToWin(started: true);
+            Win(started: true);
             Game.Do("click VictoryView.Click");
             Game.Do("wait 2");
             Assert.Contains(Mountain + "/LivesText \"5\"", Game.Shown());

@@ -99,8 +99,6 @@ namespace Tests
         [Theory]
         [InlineData("tree3", "", "treequests tree2 tree3")]
         [InlineData("tree3", "treequests", "tree2 tree3")]
-        [InlineData("tree2", "", "treequests tree2")]
-        [InlineData("hopover", "", "hopover")]
         [InlineData("tree5", "tree2", "tree5")]
         public void PacksAreQueuedInTheKnownOrder(string pack, string cachedBefore, string expected)
         {

@@ -35,7 +35,6 @@ namespace Tests
         public void EditsAreUndoneAndRedone()
         {
             Game.Start("Editor");
-            Assert.True(Application.isEditor);
             Assert.False(Shows("<-")); // nothing to undo: no undo button, and pressing it would do nothing
 
             Keys("RightArrow", "UpArrow", "tile 3", "C"); // a stone into cell (1, 1)

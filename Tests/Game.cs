@@ -28,6 +28,12 @@ namespace Tests
             typeof(GooglePlayGames.PlayGamesPlatform).GetField("_instance", Hidden).SetValue(null, null);
             typeof(View.TitleViewHandler).GetField("hopoverBundle", Hidden).SetValue(null, null);
             ((System.Collections.Generic.HashSet<object>)typeof(Tree.TreeView).GetField("locks", Hidden).GetValue(null)).Clear();
+            // Nor the plain singletons whose events the challenges subscribe to (the engine's reset destroys their
+            // subscribers without messages, so a former test's handlers would still answer a win or a pause).
+            typeof(Assets.MeldeFen.Common.Utils.SimpleSingleton<Assets.Scripts.View.VictoryViewBehaviour.M3VictoryViewBehavior>)
+                .GetField("instance", Hidden).SetValue(null, null);
+            typeof(Assets.MeldeFen.Common.Utils.SimpleSingleton<View.PauseViewBahaviour.M3PauseViewBehaviour>)
+                .GetField("instance", Hidden).SetValue(null, null);
             Host.Program.Start(folder, scene);
             return folder;
         }

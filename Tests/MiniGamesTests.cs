@@ -84,14 +84,13 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(4, 16, true, true)]
-        [InlineData(2.9, 16, true, false)]
-        [InlineData(4, 15, true, false)]
-        [InlineData(4, 16, false, false)]
-        public void The2048ButtonShowsOnlyWhenItsRulesHold(double daysAgo, int level, bool remoteFlag, bool shown)
+        [InlineData(2.9, 16, true)]
+        [InlineData(4, 15, true)]
+        [InlineData(4, 16, false)]
+        public void The2048ButtonIsHiddenUnlessEveryRuleHolds(double daysAgo, int level, bool remoteFlag)
         {
-            Title(daysAgo, level, remoteFlag);
-            Assert.Equal(shown, Shows(Button2048));
+            Title(daysAgo, level, remoteFlag); // (4 days, level 16, flag on: the button, as the first test plays it)
+            Assert.False(Shows(Button2048));
         }
 
         // The board starts 1, 1, 2 up the first column: swiping down joins the two 1s, and the new 2 does not join the

@@ -118,6 +118,7 @@ namespace Tests
             Assert.Equal("MessageView/Text \"Sign in with Google to keep your progress in the cloud?\"", Message());
             Game.Do("click " + answer);
             Assert.Equal(written, Save.IsCloudSaveEnabled);
+            Assert.Contains("google_auth_ask", Save.Events); // asked once only
 
             // The victory view's test scene: its opening ends with the save and the cloud save.
             Game.Start("VictoryTest", folder);

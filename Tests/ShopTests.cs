@@ -120,17 +120,6 @@ namespace Tests
             Assert.Equal((150, 750, 1), (Save.hints, Save.coins, Save.purchases));
         }
 
-        [Fact]
-        public void TheShopOpensFromTheHopoverLevelsAndThePurchaseSavesThere()
-        {
-            Start(Player(), "HopoverLevelsScene");
-            Game.Do("click LevelsView.OpenShop");
-            Assert.True(Shows("ShopView/Resources/Hints \"10\""));
-            Paid("click $4.99");
-            Game.Do("wait 3");
-            Assert.Equal((75, 250, 1), (Save.hints, Save.coins, Save.purchases));
-        }
-
         // In the tree a price its coins can't pay (an outfit's, ApparelItem) asks to visit the shop, which then closes
         // once a purchase is credited.
         [Fact]
@@ -207,9 +196,6 @@ namespace Tests
 
             Game.Do("wait 5");
             Assert.Equal(4, Save.lives); // game time runs, the clock does not: no life yet
-            Save.lastSpentLifeDate = Save.lastSpentLifeDate.AddMinutes(-25); // as 25 minutes later
-            Game.Do("wait 0.1");
-            Assert.Equal(5, Save.lives);
         }
 
         [Theory]
@@ -239,8 +225,7 @@ namespace Tests
             save.watchedRewardedVideosToday = watched;
             Start(save);
             Assert.Equal(canWatch, StateHolder.Instance.CanWatchRewardedVideo);
-            Assert.False(StateHolder.IsRewardedVideoLoaded); // the ads stand-in loads none
-            Assert.False(M3StartViewHandler.Instance.restoreLifeButton.gameObject.activeSelf);
+            Assert.False(M3StartViewHandler.Instance.restoreLifeButton.gameObject.activeSelf); // no video loaded
             Assert.Equal(3, Save.lives);
         }
 

@@ -43,17 +43,6 @@ namespace Tests
         }
 
         [Fact]
-        public void FirstStartAsksForCloudSaveAndTheAnswerIsSaved()
-        {
-            Game.Start();
-            Assert.Contains(Game.Shown(), l => l.StartsWith("MessageView/Text ") && l.Contains("Sign in"));
-            Game.Do("click MessageView/Click1");
-            var save = StateHolder.Instance.Save;
-            Assert.Contains("google_auth_ask", save.Events);
-            Assert.False(save.IsCloudSaveEnabled);
-        }
-
-        [Fact]
         public void BackupWinsOnlyWithAHigherVersionAndAMissingSaveIsMadeNew()
         {
             // The PlayerPrefs backup with the higher Version wins over a file save.

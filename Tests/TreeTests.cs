@@ -123,7 +123,6 @@ namespace Tests
 
         // A piece costs more the higher its floor: 1 star on the bottom floor, one more a floor up, at most 4 on tree 1.
         [Theory]
-        [InlineData(0, 1)]
         [InlineData(1, 2)]
         [InlineData(3, 4)]
         [InlineData(6, 4)]

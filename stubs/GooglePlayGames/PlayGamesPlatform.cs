@@ -1,5 +1,5 @@
 // Stand-in for Google Play Games (GooglePlayGames): sign-in succeeds as a local player whose id is
-// PlayGamesPlatform.LocalPlayerId ("local-player" unless a test sets it); saved games are files under
+// "local-player" (never a developer account's id); saved games are files under
 // Application.persistentDataPath/cloud/<name>.bin; events and achievements are kept in static dictionaries.
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ namespace GooglePlayGames
     public class PlayGamesPlatform : ISocialPlatform
     {
         /// <summary>The signed-in local player's id.</summary>
-        public static string LocalPlayerId = "local-player";
+        const string LocalPlayerId = "local-player";
         /// <summary>Event id → total increments.</summary>
         public static readonly Dictionary<string, ulong> EventCounts = new Dictionary<string, ulong>();
         /// <summary>Achievement id → reported progress (100 = completed).</summary>

@@ -70,8 +70,6 @@ namespace I2.Loc
     {
         string mTerm;
 
-        public string Term { get => mTerm; set => SetTerm(value); }
-
         public void SetTerm(string primary)
         {
             mTerm = primary;

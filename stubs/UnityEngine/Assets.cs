@@ -136,7 +136,7 @@ namespace UnityEngine.Networking
 
     // The URL's host and path name a file under Driver.WebRoot (a folder: its index.html); no such file is a network error,
     // as with no connection. A bundle of a valid hash comes from the cache when it is there and goes into it when downloaded.
-    public partial class UnityWebRequest : IDisposable
+    public partial class UnityWebRequest
     {
         bool forBundle;
         Hash128 hash;
@@ -183,7 +183,5 @@ namespace UnityEngine.Networking
             if (Directory.Exists(p)) p = Path.Combine(p, "index.html");
             return File.Exists(p) ? p : null;
         }
-
-        public void Dispose() { }
     }
 }

@@ -59,7 +59,6 @@ namespace UnityEngine
         public static void RunFrames(int n = 1) { for (int i = 0; i < n; i++) Engine.Frame(); }
         public static void RunSeconds(float seconds) => RunFrames((int)Math.Ceiling(seconds * 60f - 1e-3f));
 
-        public static void SetScreen(int width, int height) { Screen.w = width; Screen.h = height; }
         public static void SetMousePosition(Vector2 screen) => Input.mouse = screen;
         public static void MouseDown() { Input.mHeld[0] = true; Input.mDown[0] = true; }
         public static void MouseUp() { Input.mHeld[0] = false; Input.mUp[0] = true; }

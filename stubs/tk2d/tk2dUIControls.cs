@@ -88,10 +88,10 @@ public class tk2dUIScrollableArea : MonoBehaviour
 public class tk2dUITextInput : MonoBehaviour
 {
     string text = "";
-    public bool IsFocus { get; private set; }
 
     public string Text { get => text; set => text = value ?? ""; }
 
     public void SetFocus() { SetFocus(true); }
-    public void SetFocus(bool focus) { IsFocus = focus; }
+    // There is no on-screen keyboard to raise or hide.
+    public void SetFocus(bool focus) { }
 }
