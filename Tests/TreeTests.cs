@@ -194,24 +194,24 @@ namespace Tests
             Assert.All(Tasks, t => Assert.NotEqual("Invite a friend to help!", t.FixText.text));
         }
 
-        // J16: the guest room's quest (its objects from Resources, its texts from the code, as the dev settings say):
+        // J16: the guest room's quest (its objects from Resources, as the dev settings say; its texts from the English terms):
         // its step costs stars, plays its dialog page by page and advances the quest in the save.
         private static readonly JsonDevSettings QuestsFromResources =
-            new JsonDevSettings { loadAssetBundlesFromResources = true, useStringsFromCode = true };
+            new JsonDevSettings { loadAssetBundlesFromResources = true };
 
         [Fact]
         public void QuestStepPlaysItsDialogAndAdvances()
         {
             Start(Save(metaStars: 5, finished: 3, residents: 3), QuestsFromResources);
             Game.Do("click TreeView/Buttons/Center/TasksButton");
-            Assert.Equal("Прибраться в гостиной", Tasks[1].FixText.text);
+            Assert.Equal("Tidy up the living room", Tasks[1].FixText.text);
             Assert.Equal("2", Tasks[1].PriceTextMesh.text);
             Click(Tasks[1].FixButton);
             Game.Do("wait 4");
-            Assert.Contains(Game.Shown(), l => l.StartsWith("TreeView/DialogBoxView/Text \"Ну вот, уборка закончена"));
+            Assert.Contains(Game.Shown(), l => l.StartsWith("TreeView/DialogBoxView/Text \"Well, the cleaning is done"));
             Assert.Contains("QuestObjectsRoot/QuestObjectsInCenter/WarmReminder/Note(Clone) [Note]", Game.Shown());
             Game.Do("click TreeView/DialogBoxView/Next");
-            Assert.Contains("TreeView/DialogBoxView/Text \"Интересно, что все это значит?\"", Game.Shown());
+            Assert.Contains("TreeView/DialogBoxView/Text \"I wonder what it all means?\"", Game.Shown());
             Assert.Equal(1, Tree0.QuestStates["WarmReminder"]);
             Assert.Equal(3, Saved.MetaStars);
             Game.Do("wait 3");
@@ -230,7 +230,7 @@ namespace Tests
             save.TreeStates["0"].QuestStates["WarmReminder"] = steps - 1;
             Start(save, QuestsFromResources);
             Game.Do("click TreeView/Buttons/Center/TasksButton");
-            Assert.Equal("Прикрепить орден в гостиной", Tasks[1].FixText.text);
+            Assert.Equal("Pin the medal in the living room", Tasks[1].FixText.text);
             Click(Tasks[1].FixButton);
             Game.Do("wait 4");
             Game.Do("click TreeView/DialogBoxView/Next");
@@ -241,7 +241,7 @@ namespace Tests
             Game.Do("click TreeView/FloorClearedView/Chest");
             Game.Do("wait 3");
             Game.Do("click TreeView/Buttons/Center/TasksButton");
-            Assert.Equal("Прибраться в бойлерной", Tasks[1].FixText.text); // the next open room's quest instead
+            Assert.Equal("Tidy up the boiler room", Tasks[1].FixText.text); // the next open room's quest instead
         }
 
         // J17: once tree 1 is repaired its button switches to tree 2, kept in the save; tree 2 comes from its pack.
