@@ -107,6 +107,7 @@ namespace Tests
             Assert.True(InputController.Instance.IsSolved);
             Assert.Contains("1-1-0", Save.completed.Keys);
             Assert.Contains("VictoryView/Coins \"8\"", Game.Shown());
+            Assert.Equal(8, Save.coins); // the coins shown are granted
             Assert.Contains("VictoryView/VictoryBottomStars/Crown(Clone) [IconCrown]", Game.Shown()); // its one solution found
 
             Game.Do("click VictoryView/Click");

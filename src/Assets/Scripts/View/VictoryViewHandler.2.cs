@@ -183,6 +183,7 @@ namespace Assets.Scripts.View
 				{
 					int rewardAmount = rewards [versionTarget];
 					binding.SetText(() => VictoryView.Coins, rewardAmount.ToString());
+					save.coins += rewardAmount;
 					LevelsViewControllerHandler.DrawStars (Settings.Instance.GetPack (), Settings.Instance.GetNumber(),
 						this.VictoryBottomStars, puzzle.solutions.Count, Star, Crown);
 				}
