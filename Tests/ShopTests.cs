@@ -154,6 +154,9 @@ namespace Tests
             Assert.True(Shows("SpecialOfferView/newPrice \"$0.99\""));
             Assert.True(Shows("SpecialOfferView/oldPrice \"$9.99\""));
             Assert.True(Shows("SpecialOfferView/discountValue \"-90%\""));
+            Assert.True(Shows("Center/RainbowBomb(Clone) [DLSRainbowBombs]")); // its two bonuses
+            Assert.True(Shows("Center/Pickaxe(Clone) [DLSPickaxe]"));
+            var pickaxes = Save.pickaxes;
 
             Game.Do("click SpecialOfferView/btnBuy");
             Assert.Equal((10, 0, ends), (Save.hints, Save.purchases, Save.superOffer.ends));
@@ -161,6 +164,7 @@ namespace Tests
             Paid("click SpecialOfferView/btnBuy"); // the 140 hints of the $9.99 lot
             Game.Do("wait 2");
             Assert.Equal((150, 1), (Save.hints, Save.purchases));
+            Assert.Equal((4, 4, pickaxes + 1), (Save.Boosters["Rainbow"], Save.Boosters["Bombs"], Save.pickaxes));
             Assert.True(Save.superOffer.ends <= DateTime.UtcNow);
             Assert.DoesNotContain("SpecialOfferView", Game.Shown());
             Assert.False(Shows("SpecialOfferButton (button)")); // the offer is over

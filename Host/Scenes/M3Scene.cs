@@ -1,6 +1,7 @@
 // M3Scene, the match-3 level (issue 13): the board view opens the start view, Play starts the board; the popups
 // around a level (victory, pause, out of moves, try again, pickaxe, boosters, lucky box) are built closed.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.View;
 using Assets.TK2DEasyBinding.Bindings;
@@ -79,13 +80,17 @@ namespace Host.Scenes
             M3Pieces.Show(dls.Chest.Sprite, "Chest");
             dls.List = typeof(DLSProduct).Assembly.GetTypes()
                 .Where(t => typeof(DLSProduct).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(DLSList))
-                .Select(t => Prefab("DLS/" + t.Name, go =>
+                .Select(t => Prefab("DLS/" + LuckyBoxNames.GetValueOrDefault(t, t.Name), go =>
                 {
                     go.AddComponent(t);
                     M3Pieces.Show(go.AddComponent<tk2dSprite>(), t.Name); // the prize's picture
                     Paths(go.transform, "Counter/Text")[0].gameObject.AddComponent<TextMeshPro>();
                 }).GetComponent<DLSProduct>()).ToList();
         }
+
+        // The lucky box's products that the special offer looks up by name.
+        private static readonly Dictionary<Type, string> LuckyBoxNames =
+            new Dictionary<Type, string> { [typeof(DLSRainbowBombs)] = "RainbowBomb", [typeof(DLSPickaxe)] = "Pickaxe" };
 
         // Objects at paths under root: an existing direct child with the last name moves there, else a new one.
         public static Transform[] Paths(Transform root, params string[] paths)

@@ -479,7 +479,7 @@ namespace Assets.Scripts.View
                 save.currentOffer = newOffer;
                 AbstractLazySingleton<StateHolder>.Instance.SaveGame();
                 AbstractLazySingleton<StateHolder>.Instance.Offer = newOffer;
-                AbstractLazySingleton<StateHolder>.Instance.Notifications["offer"] = true;
+                AbstractLazySingleton<StateHolder>.Instance.Notifications["offer"] = false;
 
             }
         }
