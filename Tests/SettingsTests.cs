@@ -304,9 +304,14 @@ namespace Tests
         // The Dev scene, started as pressing play on it does (the settings' developer button is for developer
         // accounts only, which the Play Games stand-in never signs in as).
         [Fact]
-        public void TheDevScreenSchedulesANotificationAndOpensLandscape()
+        public void TheDevScreenLoadsTree1FixesItSchedulesANotificationAndOpensLandscape()
         {
             Game.Start("Dev", Folder(Player()));
+            Game.Do("click Load tree1");
+            Game.Do("click Fix this tree");
+            Assert.Equal(500, Save.coins); // the developer's save
+            Assert.Equal(RoomHanlder.CurrentTree.FLOORS, Save.TreeStates["0"].GetOpenFloorKeys());
+
             Game.Do("click ScheduleNotification in 10s");
             Assert.Equal(10, Assert.Single(NotificationManager.Scheduled).Delay.TotalSeconds);
 

@@ -32,7 +32,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TitleShowsTheSavesLevelAndLives()
+        public void TitleShowsTheSavesLevelAndLivesAndOpensTheDiggerBoard()
         {
             var folder = Game.NewFolder();
             WriteSaveFile(folder, new JsonSave { currentM3Puzzle = 4, lives = 3, Version = 7 });
@@ -40,6 +40,13 @@ namespace Tests
             var shown = Game.Shown();
             Assert.Contains("TitleView/M3Puzzle \"4\"", shown);
             Assert.Contains("TitleView/M3Lives \"3\"", shown);
+
+            Game.Do("click TitleVM.PlayDigger"); // the digger board, and back to the title
+            Assert.Contains("DiggerBoardView/Back (button)", Game.Shown());
+            Assert.DoesNotContain("TitleView", Game.Shown());
+            Game.Do("click DiggerBoardView.Back");
+            Assert.Contains("TitleView/M3Puzzle \"4\"", Game.Shown());
+            Assert.DoesNotContain("DiggerBoardView", Game.Shown());
         }
 
         [Fact]

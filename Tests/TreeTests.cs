@@ -61,6 +61,7 @@ namespace Tests
         {
             TreeController.FROM_OTHER_TREE = false;
             TreeView.questsDLC1Bundle = null;
+            TreeController.tree2Bundle = null;
             ((HashSet<object>)typeof(TreeView).GetField("locks", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }
 
@@ -244,7 +245,7 @@ namespace Tests
             Assert.Equal("Tidy up the boiler room", Tasks[1].FixText.text); // the next open room's quest instead
         }
 
-        // J17: once tree 1 is repaired its button switches to tree 2, kept in the save; tree 2 comes from its pack.
+        // J17: once tree 1 is repaired its button switches to tree 2, kept in the save; tree 2's rooms come from its pack.
         [Fact]
         public void SwitchButtonMovesToTheNextTreeOnceTheFirstIsRepaired()
         {
@@ -255,6 +256,15 @@ namespace Tests
             Assert.Equal(1, Saved.CurrentTree);
             Assert.Equal(1, OnDisk(folder).CurrentTree);
             Assert.True(TreeController.FROM_OTHER_TREE);
+
+            Game.Do("click MessageView.Click"); // "New data is available": tree 2's pack is downloaded
+            var output = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try { Game.Do("wait 1"); }
+            finally { Console.SetOut(output); }
+            Assert.True(Shows("TreeView/TreeArea/Content/Floor(Clone)/Trunk/Hole/Workshop/WorkshopBadMechanicNode(Clone)/Objects/1_Bad"));
+            Assert.DoesNotContain("loaded from Resources: Workshop", log.ToString()); // but from the pack
         }
 
         // With nothing left to do on tree 1 the task list moves the player on to tree 2 by itself.

@@ -48,7 +48,7 @@ namespace Host.Scenes
         }
 
         // A floor's two room nodes, by the name TreeDescriptors gives them: "<floor>GoodMechanicNode", "<floor>BadMechanicNode".
-        static Type[] NodeTypes(string floor) => new[] { "Good", "Bad" }
+        public static Type[] NodeTypes(string floor) => new[] { "Good", "Bad" }
             .Select(k => typeof(TreeView).Assembly.GetTypes().First(t => t.Name == floor + k + "MechanicNode")).ToArray();
     }
 }

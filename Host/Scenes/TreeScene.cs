@@ -40,6 +40,7 @@ namespace Host.Scenes
 
             // The Hopover button is the Play key's object: shown once a level is completed.
             ViewBuilder.View<TitleViewHandler>(typeof(TitleVM), true, same: new[] { ("HopoverPlayButton", "Play") });
+            ViewBuilder.View<DiggerBoardViewHandler>(typeof(DiggerBoardView), false); // the digger button's board
             ViewBuilder.View<MessageViewHandler>(typeof(MessageView), false);
             ViewBuilder.View<LoadingViewHandler>(typeof(LoadingView), false); // the cloud-save sign-in's spinner
             HopoverLevelsScene.Emitter(); // the update reward's hint flies from the emitter
@@ -50,13 +51,14 @@ namespace Host.Scenes
 
         // ---- The tree (issue 17) ----
         // TreeView over the tree's scroll area. TreeController builds the floors of Tree.TreeDescriptors in its content;
-        // their rooms load their Good and Bad layers from the room nodes (Resources prefabs named like their classes, the
-        // quest nodes too). Around it: the resident (Blackies[0]), the task list and quest dialog, the fix, clock,
+        // their rooms load their Good and Bad layers from the room nodes (tree 1's are Resources prefabs named like their
+        // classes, the quest nodes too; trees 2-5's come from their packs). Around it: the resident (Blackies[0]), the task list and quest dialog, the fix, clock,
         // floor-cleared and intro popups, and the apparel, profile and project views.
         static void BuildTree(GameObject camera)
         {
             camera.AddComponent<tk2dCamera>(); // the resident's speech bubble keeps inside its screen extents
-            foreach (var type in typeof(TreeView).Assembly.GetTypes().Where(IsNode))
+            var packed = TreeDescriptors.Trees.Skip(1).SelectMany(tree => tree.FLOORS).SelectMany(DLC.NodeTypes); // trees 2-5's rooms
+            foreach (var type in typeof(TreeView).Assembly.GetTypes().Where(IsNode).Except(packed))
                 Driver.RegisterPrefab(type.Name, go => Node(go, type));
             DLC.RegisterPacks(Node);
 

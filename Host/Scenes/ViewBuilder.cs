@@ -27,8 +27,22 @@ namespace Host.Scenes
             foreach (var key in keys.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.Name != "IsVisible"))
                 Key(root.transform, keys.Name + "." + key.Name, lists?.FirstOrDefault(l => l.key == key.Name).itemPrefab);
             Fill(handler, same);
+            if (handler is Assets.Scripts.View.MessageViewHandler) // its price icon, beside the price, shows the icons its buttons name
+            {
+                var icon = root.transform.Find("PriceIconSprite");
+                icon.SetParent(root.transform.Find("HasPriceText"), false);
+                icon.GetComponent<tk2dSprite>().Collection = Icons();
+            }
             root.SetActive(active);
             return handler;
+        }
+
+        // The icons that views set by name on their keys' sprites, one collection.
+        static tk2dSpriteCollectionData Icons()
+        {
+            Driver.RegisterPrefab("Icons", go => go.AddComponent<tk2dSpriteCollectionData>().spriteDefinitions =
+                new[] { "IconMagnifyingGlass", "LifeSmall" }.Select(n => new tk2dSpriteDefinition { name = n }).ToArray());
+            return Driver.Prefab("Icons").GetComponent<tk2dSpriteCollectionData>();
         }
 
         public static GameObject Key(Transform parent, string path, GameObject itemPrefab = null)
