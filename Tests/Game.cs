@@ -24,9 +24,10 @@ namespace Tests
         public static string Start(string scene = "TreeScene", string folder = null)
         {
             folder ??= NewFolder();
-            // A new process starts with no Play Games session, no bundle kept in a static field and no tree lock.
+            // A new process starts with no Play Games session, no bundle kept in a static field, no ad and no tree lock.
             typeof(GooglePlayGames.PlayGamesPlatform).GetField("_instance", Hidden).SetValue(null, null);
             typeof(View.TitleViewHandler).GetField("hopoverBundle", Hidden).SetValue(null, null);
+            typeof(Assets.MeldeFen.Common.Utils.SimpleSingleton<Assets.Scripts.Ads.AdMob>).GetField("instance", Hidden).SetValue(null, null);
             ((System.Collections.Generic.HashSet<object>)typeof(Tree.TreeView).GetField("locks", Hidden).GetValue(null)).Clear();
             // Nor the plain singletons whose events the challenges subscribe to (the engine's reset destroys their
             // subscribers without messages, so a former test's handlers would still answer a win or a pause).

@@ -218,15 +218,18 @@ namespace Tests
         [Theory]
         [InlineData(8, true)]
         [InlineData(9, false)]
-        public void NineRewardedVideosADayAndNoneWithoutALoadedAd(int watched, bool canWatch)
+        public void AWatchedVideoGivesALifeBackNineTimesADay(int watched, bool canWatch)
         {
             var save = Player();
             save.lives = 3;
             save.watchedRewardedVideosToday = watched;
             Start(save);
-            Assert.Equal(canWatch, StateHolder.Instance.CanWatchRewardedVideo);
-            Assert.False(M3StartViewHandler.Instance.restoreLifeButton.gameObject.activeSelf); // no video loaded
-            Assert.Equal(3, Save.lives);
+            Assert.Equal(canWatch, Shows("M3StartView/RestoreLife (button)"));
+            if (!canWatch) return;
+            Game.Do("click M3StartView.RestoreLife"); // the video plays to its end
+            Game.Do("click MessageView.Click");
+            Assert.Equal((4, 9), (Save.lives, Save.watchedRewardedVideosToday));
+            Assert.False(Shows("M3StartView/RestoreLife (button)")); // that ad is spent
         }
 
         [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): there is no ad network here, so no ad ever loads.
+// Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): there is no ad network here; the ads are blank (Needs.AdMob.cs).
 namespace GoogleMobileAds.Api
 {
     public static class MobileAds

@@ -1,5 +1,7 @@
 // Stand-in for the Google Mobile Ads SDK's ad formats (GoogleMobileAds.Api), as the game's AdMob class uses them:
-// there is no ad network here, so a load request never completes and no ad is ever loaded or shown.
+// there is no ad network here, so a requested ad loads at once as a blank ad, and each loaded ad shows once. A shown
+// rewarded ad plays to its end and raises OnUserEarnedReward in the next frame (a blank reward: no type, amount 0);
+// an interstitial shows and closes; the banner shows and hides.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -28,26 +30,34 @@ namespace GoogleMobileAds.Api
     public class RewardedAd
     {
         public event EventHandler<Reward> OnUserEarnedReward;
+        bool _loaded;
         public RewardedAd(string adUnitId) { }
-        public void LoadAd(AdRequest request) { }
-        public bool IsLoaded() => false;
-        public void Show() { }
+        public void LoadAd(AdRequest request) { _loaded = true; }
+        public bool IsLoaded() => _loaded;
+        public void Show()
+        {
+            if (!_loaded) return;
+            _loaded = false;
+            UnityEngine.Engine.NextFrame(() => OnUserEarnedReward?.Invoke(this, new Reward()));
+        }
     }
 
     public class InterstitialAd
     {
+        bool _loaded;
         public InterstitialAd(string adUnitId) { }
-        public void LoadAd(AdRequest request) { }
-        public bool IsLoaded() => false;
-        public void Show() { }
-        public void Destroy() { }
+        public void LoadAd(AdRequest request) { _loaded = true; }
+        public bool IsLoaded() => _loaded;
+        public void Show() { _loaded = false; }
+        public void Destroy() { _loaded = false; }
     }
 
     public class BannerView
     {
+        bool _loaded, _shown;
         public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
-        public void LoadAd(AdRequest request) { }
-        public void Show() { }
-        public void Hide() { }
+        public void LoadAd(AdRequest request) { _loaded = true; }
+        public void Show() { _shown = _loaded; }
+        public void Hide() { _shown = false; }
     }
 }

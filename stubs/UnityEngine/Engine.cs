@@ -56,6 +56,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         internal static readonly List<UnityWebRequestAsyncOperation> webOps = new List<UnityWebRequestAsyncOperation>();
+        internal static readonly List<(int frame, Action run)> nextFrame = new List<(int, Action)>();  // plug-ins' callbacks
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, Action<GameObject>> prefabBuilders = new Dictionary<string, Action<GameObject>>();
@@ -299,6 +300,8 @@ namespace UnityEngine
                 Send("Update");
                 foreach (var op in webOps.ToArray())
                     if (op.frame < frameCount) { webOps.Remove(op); op.Run(); }
+                foreach (var c in nextFrame.ToArray())
+                    if (c.frame < frameCount) { nextFrame.Remove(c); c.run(); }
                 foreach (var co in coroutines.ToArray())
                     if (!co.done && Due(co)) Step(co);
                 coroutines.RemoveAll(c => c.done);
@@ -322,6 +325,9 @@ namespace UnityEngine
             }
             finally { inFrame = false; }
         }
+
+        // A plug-in's callback, run in the next frame's update (after the behaviours' Update).
+        internal static void NextFrame(Action run) => nextFrame.Add((frameCount, run));
 
         internal static void Compact() => all.RemoveAll(g => g.destroyed);
 
@@ -536,7 +542,7 @@ namespace UnityEngine
         {
             foreach (var g in all) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
             // Prefabs are assets: dropped from the cache (rebuilt on next use) but not destroyed, as code's statics may hold them.
-            all.Clear(); roots.Clear(); prefabs.Clear(); coroutines.Clear(); invokes.Clear(); webOps.Clear(); pendingDestroy.Clear();
+            all.Clear(); roots.Clear(); prefabs.Clear(); coroutines.Clear(); invokes.Clear(); webOps.Clear(); nextFrame.Clear(); pendingDestroy.Clear();
             pendingScene = null; pendingSceneOp = null; activeScene = "";
             frameCount = 0; time = unscaledTime = fixedTime = 0;
             assetMode = deferring = 0;
