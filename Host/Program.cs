@@ -6,6 +6,7 @@
 // stubs/UnityEngine/Assets.cs).
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -53,6 +54,9 @@ namespace Host
                 // A scene whose name can't be a class name ("2048") gives it in a `public const string Name`.
                 if (build != null) Driver.RegisterScene(t.GetField("Name")?.GetRawConstantValue() as string ?? t.Name, build.CreateDelegate<Action>());
             }
+            // The game's achievements as the Play console lists them (GPGSIds, as the plugin writes that list), id → name.
+            GooglePlayGames.PlayGamesPlatform.GameAchievements = typeof(GPGSIds).GetFields().Where(f => f.Name.StartsWith("achievement_"))
+                .ToDictionary(f => (string)f.GetRawConstantValue(), f => f.Name.Substring("achievement_".Length));
             Driver.IsEditor = scene == "Editor"; // the level editor's own start is the only one in the editor
             Driver.LoadScene(scene);
             Driver.RunSeconds(0.5f);

@@ -202,8 +202,6 @@ namespace Tests
             player.GetCurrentTreeState().FloorStates[floor] = new JsonFloorState
                 { Fixed = Enumerable.Range(1, 9).Select(i => i.ToString()).ToHashSet() };
             var id = GPGSIds.achievement_entrance;
-            PlayGamesPlatform.Achievements.Clear();
-            PlayGamesPlatform.Achievements[id] = 0; // the game's achievement, not unlocked yet
             Game.Start("SettingsScene", Folder(player));
             Game.Do("click SettingsView.ToggleCloudSave");
             Game.Do("click MessageView.Click"); // sign in

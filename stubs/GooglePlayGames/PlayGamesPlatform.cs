@@ -1,9 +1,13 @@
 // Stand-in for Google Play Games (GooglePlayGames): sign-in succeeds as a local player whose id is
 // "local-player" (never a developer account's id); saved games are files under
-// Application.persistentDataPath/cloud/<name>.bin; events and achievements are kept in static dictionaries.
+// Application.persistentDataPath/cloud/<name>.bin; events are kept in a static dictionary. The game's achievements
+// (the Play console's list) are handed over by the host at start; each is locked until reported, and the reported
+// progress is kept in Application.persistentDataPath/cloud/achievements.txt. ShowAchievementsUI prints the list.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Events;
 using GooglePlayGames.BasicApi.SavedGame;
@@ -18,8 +22,13 @@ namespace GooglePlayGames
         const string LocalPlayerId = "local-player";
         /// <summary>Event id → total increments.</summary>
         public static readonly Dictionary<string, ulong> EventCounts = new Dictionary<string, ulong>();
-        /// <summary>Achievement id → reported progress (100 = completed).</summary>
-        public static readonly Dictionary<string, double> Achievements = new Dictionary<string, double>();
+        /// <summary>The game's achievements as the Play console lists them, id → name; the host sets them at start.</summary>
+        public static Dictionary<string, string> GameAchievements = new Dictionary<string, string>();
+        /// <summary>Achievement id → reported progress (100 = completed), as kept in the persistent folder.</summary>
+        public static Dictionary<string, double> Achievements => File.Exists(AchievementsFile)
+            ? File.ReadAllLines(AchievementsFile).Select(l => l.Split(' ')).ToDictionary(a => a[0], a => double.Parse(a[1], CultureInfo.InvariantCulture))
+            : new Dictionary<string, double>();
+        static string AchievementsFile => Path.Combine(Application.persistentDataPath, "cloud", "achievements.txt");
 
         static PlayGamesPlatform _instance;
         PlayGamesClientConfiguration _config;
@@ -55,20 +64,30 @@ namespace GooglePlayGames
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
             if (_signedIn)
-                Achievements[achievementID] = Math.Max(progress, Achievements.TryGetValue(achievementID, out var p) ? p : 0);
+            {
+                var reported = Achievements;
+                reported[achievementID] = Math.Max(progress, reported.TryGetValue(achievementID, out var p) ? p : 0);
+                Directory.CreateDirectory(Path.GetDirectoryName(AchievementsFile));
+                File.WriteAllLines(AchievementsFile, reported.Select(a => a.Key + " " + a.Value.ToString(CultureInfo.InvariantCulture)));
+            }
             callback?.Invoke(_signedIn);
         }
 
-        public void LoadAchievements(Action<IAchievement[]> callback)
+        // The game's achievements, each with its reported progress (0 until reported); none before sign-in.
+        IAchievement[] Listed()
         {
-            var list = new List<IAchievement>();
-            if (_signedIn)
-                foreach (var a in Achievements) list.Add(new PlayedAchievement(a.Key, a.Value));
-            callback?.Invoke(list.ToArray());
+            var reported = Achievements;
+            return !_signedIn ? new IAchievement[0] : GameAchievements.Keys
+                .Select(id => (IAchievement)new PlayedAchievement(id, reported.TryGetValue(id, out var p) ? p : 0)).ToArray();
         }
 
-        // There is no achievements screen to show.
-        public void ShowAchievementsUI() { }
+        public void LoadAchievements(Action<IAchievement[]> callback) => callback?.Invoke(Listed());
+
+        // The Play Games achievements screen: each achievement's name and whether it is unlocked.
+        public void ShowAchievementsUI()
+        {
+            foreach (var a in Listed()) Console.WriteLine("Achievement " + GameAchievements[a.id] + ": " + (a.completed ? "unlocked" : "locked"));
+        }
 
         class LocalPlayer : ILocalUser
         {
