@@ -1,7 +1,7 @@
 // Stand-in for the Google Mobile Ads SDK's ad formats (GoogleMobileAds.Api), as the game's AdMob class uses them:
 // there is no ad network here, so a requested ad loads at once as a blank ad, and each loaded ad shows once. A shown
 // rewarded ad plays to its end and raises OnUserEarnedReward in the next frame (a blank reward: no type, amount 0);
-// an interstitial shows and closes; the banner shows and hides.
+// an interstitial shows and closes; the blank banner shows and hides with nothing to draw.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -54,10 +54,9 @@ namespace GoogleMobileAds.Api
 
     public class BannerView
     {
-        bool _loaded, _shown;
         public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
-        public void LoadAd(AdRequest request) { _loaded = true; }
-        public void Show() { _shown = _loaded; }
-        public void Hide() { _shown = false; }
+        public void LoadAd(AdRequest request) { }
+        public void Show() { }
+        public void Hide() { }
     }
 }
