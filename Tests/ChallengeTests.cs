@@ -154,8 +154,7 @@ namespace Tests
         }
 
         // A new crown event starts on the start view above level 50, seven days after the last one ended, when the
-        // remote config has it on; it runs four hours. (Puzzles past 5 are not in the data, so the start view goes
-        // back to the tree afterwards: the save is what counts here.)
+        // remote config has it on; it runs four hours, while the save's level plays.
         [Theory]
         [InlineData(51, 7, true, true)]
         [InlineData(50, 7, true, false)]
@@ -164,10 +163,16 @@ namespace Tests
         public void ACrownEventStartsAboveLevel50SevenDaysAfterTheLast(int level, int daysAgo, bool remoteOn, bool starts)
         {
             Open("M3Scene", new JsonSave { currentM3Puzzle = level, lastCrownChallengeDate = DateTime.UtcNow.AddDays(-daysAgo) }, remoteOn);
+            Assert.True(Shows($"M3StartView/levelTitle \"Level {level}\""));
             Assert.Equal(starts, Save.CurrentChallenge != null);
             if (!starts) return;
             Assert.InRange((Save.CurrentChallenge.TillDate - DateTime.UtcNow).TotalHours, 3.9, 4);
             Assert.Equal(Save.CurrentChallenge.TillDate, Save.lastCrownChallengeDate);
+            Assert.Contains(CrownButton + "/Text \"Won: 0\"", Game.Shown());
+            Game.Do("click M3StartView.Click");
+            Game.Do("wait 2");
+            Assert.Equal("puzzle-51", Core.puzzleName);
+            Assert.Equal(Core.Cells.Count, Core.tokens.Count); // level 51's board, filled
         }
 
         [Fact]
@@ -246,6 +251,7 @@ namespace Tests
         public void AWinsEventStartsAboveLevel40ThreeDaysAfterTheLastForTwoDays(int level, int daysAgo, bool starts)
         {
             Open("M3Scene", new JsonSave { currentM3Puzzle = level, lastLevelsChallengeDate = DateTime.UtcNow.AddDays(-daysAgo) }, true);
+            Assert.True(Shows($"M3StartView/levelTitle \"Level {level}\""));
             Assert.Equal(starts, Save.CurrentChallenge2 != null);
             if (!starts) return;
             Assert.InRange((Save.CurrentChallenge2.TillDate - DateTime.UtcNow).TotalHours, 47.9, 48);
