@@ -38,6 +38,17 @@ namespace Tests
             return folder;
         }
 
+        // Starts the program as above, with the remote config's server answering remoteConfig (remote_config.json in
+        // the web folder, here the persistent folder).
+        public static string Start(string scene, string folder, string remoteConfig)
+        {
+            File.WriteAllText(Path.Combine(folder, "remote_config.json"), remoteConfig);
+            var web = Environment.GetEnvironmentVariable("BLACKIES_WEB");
+            Environment.SetEnvironmentVariable("BLACKIES_WEB", folder);
+            try { return Start(scene, folder); }
+            finally { Environment.SetEnvironmentVariable("BLACKIES_WEB", web); }
+        }
+
         // Runs a host command line ("click TitleVM.Play", "wait 2", "swipe left"...).
         public static void Do(string command)
         {

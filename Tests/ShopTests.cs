@@ -22,11 +22,11 @@ namespace Tests
             hints = 10, lastFreeDate = DateTime.UtcNow.AddHours(-5)
         };
 
-        private static string Start(JsonSave save, string scene = "M3Scene")
+        private static string Start(JsonSave save, string scene = "M3Scene", string remoteConfig = null)
         {
             var folder = Game.NewFolder();
             File.WriteAllText(Path.Combine(folder, "save.json"), FileUtils_M3Core.Serialize(save));
-            return Game.Start(scene, folder);
+            return remoteConfig == null ? Game.Start(scene, folder) : Game.Start(scene, folder, remoteConfig);
         }
 
         private static JsonSave Save => StateHolder.Instance.Save;
@@ -141,13 +141,20 @@ namespace Tests
 
         // --- The special offer ---
 
+        // Past level 17, a player who never paid gets the offer of the remote config's type a second after the level's
+        // start view opens, for twelve hours.
         [Fact]
         public void TheSuperOfferOpensAndItsPurchaseIsCreditedOnlyWhenPaid()
         {
             var save = Player();
-            var ends = DateTime.UtcNow.AddHours(12);
-            save.superOffer = new JsonOffer { number = 1, ends = ends };
-            Start(save);
+            save.currentM3Puzzle = 18;
+            Start(save, remoteConfig: "{\"FIRST_SPECIAL_OFFER_TYPE\": 1}");
+            Assert.True(Shows("M3StartView/levelTitle \"Level 18\""));
+            Assert.Null(Save.superOffer);
+            Game.Do("wait 1"); // the offer opens by itself; closed, its button on the start view opens it again
+            var ends = Save.superOffer.ends;
+            Assert.InRange((ends - DateTime.UtcNow).TotalHours, 11.9, 12);
+            Game.Do("click SpecialOfferView/btnClose");
             Assert.Contains(Game.Shown(), l => l.StartsWith("M3StartView/SpecialOfferTimeText \"11:59:"));
 
             Game.Do("click M3StartView/BottomRight/SpecialOfferButton");
