@@ -24,13 +24,14 @@ namespace Tests
         private static JsonSave Save => StateHolder.Instance.Save;
 
         // The program started at M3Scene on a save written first (none: a new player's, asked to sign in first).
-        private static string Open(JsonSave save = null)
+        private static string Open(JsonSave save = null, string remoteConfig = null)
         {
             var folder = Game.NewFolder();
             save?.Events.Add("google_auth_ask"); // asked about cloud saves already: no sign-in prompt in front
             if (save != null)
                 File.WriteAllText(Path.Combine(folder, "save.json"), FileUtils_M3Core.Serialize(save));
-            Game.Start("M3Scene", folder);
+            if (remoteConfig == null) Game.Start("M3Scene", folder);
+            else Game.Start("M3Scene", folder, remoteConfig);
             return folder;
         }
 
@@ -126,6 +127,25 @@ namespace Tests
                 Game.Do("wait 0.5");
             Assert.True(Shows("M3StartView/levelTitle \"Level 2\""), string.Join("\n", Game.Shown().Where(l => l.Contains("View"))));
             Assert.False(Shows("VictoryView"));
+        }
+
+        // The victory of every 17th level asks for a rating: with the remote config's USE_DEFAULT_RATE_US on, in a
+        // message (the board's win, as the level being won calls it).
+        [Theory]
+        [InlineData(17, true)]
+        [InlineData(18, false)]
+        public void AWinOnEvery17thLevelAsksForARating(int level, bool asks)
+        {
+            Open(new JsonSave { currentM3Puzzle = level, Version = 1 }, "{\"USE_DEFAULT_RATE_US\": true}");
+            Play();
+            Core.UIController.OnWin();
+            Game.Do("wait 2");
+            Assert.True(Shows("VictoryView"));
+            Assert.Equal(asks, Shows("MessageView/Text \"" + StateHolder.GetTranslation("like_the_game")));
+            if (!asks) return;
+            Game.Do("click MessageView.Click");
+            Assert.True(Save.dontAskRateUs);
+            Assert.Contains("https://play.google.com/store/apps/details?id=com.meldefen.blackies", Driver.OpenedUrls);
         }
 
         [Fact]
