@@ -24,14 +24,13 @@ namespace Tests
         private static JsonSave Save => StateHolder.Instance.Save;
 
         // The program started at M3Scene on a save written first (none: a new player's, asked to sign in first).
-        private static string Open(JsonSave save = null, string remoteConfig = null)
+        private static string Open(JsonSave save = null)
         {
             var folder = Game.NewFolder();
             save?.Events.Add("google_auth_ask"); // asked about cloud saves already: no sign-in prompt in front
             if (save != null)
                 File.WriteAllText(Path.Combine(folder, "save.json"), FileUtils_M3Core.Serialize(save));
-            if (remoteConfig == null) Game.Start("M3Scene", folder);
-            else Game.Start("M3Scene", folder, remoteConfig);
+            Game.Start("M3Scene", folder);
             return folder;
         }
 
@@ -129,23 +128,21 @@ namespace Tests
             Assert.False(Shows("VictoryView"));
         }
 
-        // The victory of every 17th level asks for a rating: with the remote config's USE_DEFAULT_RATE_US on, in a
-        // message (the board's win, as the level being won calls it).
+        // The victory of every 17th level asks for a rating (the board's win, as the level being won calls it).
         [Theory]
         [InlineData(17, true)]
         [InlineData(18, false)]
         public void AWinOnEvery17thLevelAsksForARating(int level, bool asks)
         {
-            Open(new JsonSave { currentM3Puzzle = level, Version = 1 }, "{\"USE_DEFAULT_RATE_US\": true}");
+            Open(new JsonSave { currentM3Puzzle = level, Version = 1 });
             Play();
             Core.UIController.OnWin();
             Game.Do("wait 2");
             Assert.True(Shows("VictoryView"));
-            Assert.Equal(asks, Shows("MessageView/Text \"" + StateHolder.GetTranslation("like_the_game")));
+            Assert.Equal(asks, Shows("RateUsView/btnYes (button)"));
             if (!asks) return;
-            Game.Do("click MessageView.Click");
+            Game.Do("click RateUsView/btnYes");
             Assert.True(Save.dontAskRateUs);
-            Assert.Contains("https://play.google.com/store/apps/details?id=com.meldefen.blackies", Driver.OpenedUrls);
         }
 
         [Fact]

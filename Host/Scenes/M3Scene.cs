@@ -60,6 +60,7 @@ namespace Host.Scenes
             ViewBuilder.View<M3TryAgainViewHandler>(typeof(M3TryAgainView), false);
             ViewBuilder.View<BoardResourcesViewHandler>(typeof(BoardResourcesView), false);
             ViewBuilder.View<MessageViewHandler>(typeof(MessageView), false);
+            ViewBuilder.View<RateUsViewHandler>(typeof(RateUsView), false); // asked after every 17th level's win
             Shop.Add(start.transform.Find("BottomRight/ShopButton")); // the shop, its button and the special offer (issue 15)
 
             var pause = ViewBuilder.View<PauseViewHandler>(typeof(PauseView), false);
