@@ -43,13 +43,8 @@ namespace Tests
         {
             var folder = Game.NewFolder();
             File.WriteAllText(Path.Combine(folder, "save.json"), FileUtils_M3Core.Serialize(save));
-            if (remoteOn)
-                File.WriteAllText(Path.Combine(folder, "remote_config.json"),
-                    "{\"ENABLE_CROWN_CHALLENGE\": true, \"ENABLE_LEVELS_CHALLENGE\": true, \"ENABLE_MOUNTAIN_CHALLENGE\": true}");
-            var web = Environment.GetEnvironmentVariable("BLACKIES_WEB");
-            Environment.SetEnvironmentVariable("BLACKIES_WEB", folder);
-            try { Game.Start(scene, folder); }
-            finally { Environment.SetEnvironmentVariable("BLACKIES_WEB", web); }
+            Game.Start(scene, folder, remoteOn
+                ? "{\"ENABLE_CROWN_CHALLENGE\": true, \"ENABLE_LEVELS_CHALLENGE\": true, \"ENABLE_MOUNTAIN_CHALLENGE\": true}" : "{}");
         }
 
         // Starts the level on the start view (unless started) and wins it: the board's win, as the level being won

@@ -48,13 +48,7 @@ namespace Tests
                 currentM3Puzzle = level, last2048Date = DateTime.UtcNow.AddDays(-daysAgo), Version = 2, hints = 10,
                 Events = new[] { "google_auth_ask" }
             }));
-            var web = Path.Combine(folder, "web");
-            Directory.CreateDirectory(web);
-            File.WriteAllText(Path.Combine(web, "remote_config.json"), "{\"ENABLE_2048\": " + (remoteFlag ? "true" : "false") + "}");
-            var was = Environment.GetEnvironmentVariable("BLACKIES_WEB");
-            Environment.SetEnvironmentVariable("BLACKIES_WEB", web);
-            try { Game.Start("TreeScene", folder); }
-            finally { Environment.SetEnvironmentVariable("BLACKIES_WEB", was); }
+            Game.Start("TreeScene", folder, "{\"ENABLE_2048\": " + (remoteFlag ? "true" : "false") + "}");
         }
 
         [Fact]
