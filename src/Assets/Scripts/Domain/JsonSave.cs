@@ -290,9 +290,9 @@ namespace Assets.Scripts.Domain
             {
                 return 0;
             }
-            distinctKeys.Sort();
-            // Keys are compared as strings, so "10-1" sorts before "9-3" and the page comes from
-            // whichever prefix is last alphabetically. Keys are assumed to start with a number
+            distinctKeys.Sort((a, b) => int.Parse(a.Split('-')[0]).CompareTo(int.Parse(b.Split('-')[0])));
+            // Keys are compared by their numeric prefix, so "9-3" sorts before "10-1" and the page
+            // comes from the highest prefix. Keys are assumed to start with a number
             // followed by '-'; any other key makes int.Parse throw. Example: last key "3-7" gives
             // page 2.
             return int.Parse(distinctKeys.Last().Split('-')[0]) - 1;
