@@ -146,7 +146,7 @@ namespace Assets.Scripts.Grid
 
         public RectPoint GetArrowVector()
         {
-            var rot = (int) ((transform.localEulerAngles.z / 90) % 4);
+            var rot = Mathf.RoundToInt(transform.localEulerAngles.z / 90) % 4;
             return Vectors[rot];
         }
 
