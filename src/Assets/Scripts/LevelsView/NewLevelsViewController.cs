@@ -159,9 +159,8 @@ namespace Assets.Scripts.LevelsView
             }
             for (int i = 0; i < 2; i++)
             {
-                // Here the second argument is the slot index 0 or 1. SetUpPage passes the page
-                // number instead.
-                handler.GetComponent<ICustomItemHandler>().UpdatePage(pages[i], i);
+                // The second argument is the page number the page currently shows, as in SetUpPage.
+                handler.GetComponent<ICustomItemHandler>().UpdatePage(pages[i], usedPages[pages[i]]);
             }
         }
         public static Transform[] DrawDots(int amount, Transform dotPrefab, Transform dotParent, int width, float z = 0.0f)
