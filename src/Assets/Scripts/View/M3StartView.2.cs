@@ -133,8 +133,8 @@ namespace Assets.Scripts.View
 		    }
 
 		    public void SpendLife () {
-                // A life is only taken when the unlimited timer is below zero.
-                if (save.UnlimitedLivesSecondsLeft() < 0) {
+                // A life is only taken when no unlimited-lives time is left.
+                if (save.UnlimitedLivesSecondsLeft() <= 0) {
                     // When lives are full, the refill countdown starts at this spend. With fewer
                     // than five, a countdown is already running and keeps its start time.
                     if (save.lives >= 5) {
