@@ -258,6 +258,12 @@ namespace Tests
             Assert.Equal(1, Core.currentStep);
 
             Game.Do("click M3BoardView.Pause");
+            Object.FindObjectsOfType<tk2dUIItem>().Single(i => i.GetComponent<tk2dOnClickBinding>()?.Path == "PauseView.Resume").SimulateClick();
+            Game.Do("click M3BoardView.Pause"); // again before the resume's slide-back ends: it stays open
+            Assert.True(Shows("PauseView"));
+            Game.Do("click PauseView.Resume");
+
+            Game.Do("click M3BoardView.Pause");
             Game.Do("click PauseView.Restart");
             Game.Do("wait 1");
             Assert.True(Shows("M3StartView/levelTitle \"Level 1\""));

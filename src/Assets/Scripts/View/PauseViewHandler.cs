@@ -9,6 +9,8 @@ namespace Assets.Scripts.View
     {
         public UnityEngine.Transform[] Buttons;
         public tk2dCameraAnchor Anchor;
+
+        private Sequence closeSequence;
         
         protected override System.Linq.Expressions.Expression<Func<object>> propertyExpression
         {
@@ -46,6 +48,12 @@ namespace Assets.Scripts.View
             {
                 return;
             }
+
+            if (closeSequence != null && closeSequence.IsActive())
+            {
+                closeSequence.Kill();
+            }
+            closeSequence = null;
 
             OpenSelf();
             
@@ -106,6 +114,7 @@ namespace Assets.Scripts.View
                 0f);
 
             var sequence = DOTween.Sequence();
+            closeSequence = sequence;
             var pos = gameObject.transform.Find("UpperLeft/ResumeButton").localPosition;
             pos.z++;
             for (var i = 0; i < Buttons.Length; i++)
