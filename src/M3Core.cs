@@ -361,12 +361,11 @@ public class M3Core : Singleton<M3Core>
         {
             var point = new RectPoint(jsonToken.x, jsonToken.y);
 
-            // An out-of-grid token ends the whole load here, skipping every later section (cells,
-            // mechanics, fill, match removal).
+            // An out-of-grid token is skipped, and the rest of the load goes on.
             if (!cells.Contains(point))
             {
-                // An out-of-grid entry aborts LoadPuzzle entirely, not just this loop.
-                return;
+                // Only this entry is dropped, not the whole load.
+                continue;
             }
 
             var name = string.IsNullOrEmpty(jsonToken.name) ? "SimpleToken" : jsonToken.name;
@@ -382,7 +381,7 @@ public class M3Core : Singleton<M3Core>
 
             if (!cells.Contains(point))
             {
-                return;
+                continue;
             }
 
             cells[point].IsVisible = false;
@@ -395,7 +394,7 @@ public class M3Core : Singleton<M3Core>
 
             if (!cells.Contains(point))
             {
-                return;
+                continue;
             }
 
             cells[point].GetMechanic("TileCell")
@@ -409,7 +408,7 @@ public class M3Core : Singleton<M3Core>
 
             if (!cells.Contains(point))
             {
-                return;
+                continue;
             }
 
             cells[point].GetMechanic("TeleportEntry")
@@ -422,7 +421,7 @@ public class M3Core : Singleton<M3Core>
 
             if (!cells.Contains(point))
             {
-                return;
+                continue;
             }
 
             cells[point].GetMechanic("TeleportExit")
@@ -435,7 +434,7 @@ public class M3Core : Singleton<M3Core>
 
             if (!cells.Contains(point))
             {
-                return;
+                continue;
             }
 
             cells[point].GetMechanic("EggExit")
@@ -459,7 +458,7 @@ public class M3Core : Singleton<M3Core>
 
             if (!cells.Contains(point))
             {
-                return;
+                continue;
             }
 
             cells[point].GetMechanic("ProductiveCell")
@@ -482,7 +481,7 @@ public class M3Core : Singleton<M3Core>
 
             if (!cells.Contains(point))
             {
-                return;
+                continue;
             }
 
             cells[point].GetMechanic("FixedColorCell")
