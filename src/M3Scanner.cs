@@ -47,7 +47,10 @@ public class M3Scanner {
             // Victim points are shifted by the swap direction, since the bomb at one would land at
             // one + direction.
             var victims = bomb.SelectVictims().Select(p => p + direction);
-            var points = puzzleTarget.GetTargetPoints();
+            var points = puzzleTarget.GetTargetPoints().ToArray();
+            if(!points.Any()) {
+                return 99;
+            }
             // Picks the target point closest to any victim, but returns that point's distance from
             // the key point, not from the victim.
             return points.MinBy(point => victims.Min(point.DistanceFrom)).DistanceFrom(keyPoint);
