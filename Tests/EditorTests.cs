@@ -62,6 +62,11 @@ namespace Tests
             Assert.NotEqual(colour, Core.tokens[A].Color);
             Game.Do("click ->");
             Assert.Equal(colour, Core.tokens[A].Color);
+
+            Keys("RightArrow", "Delete", "tile 3", "C"); // a stone into (2, 1) after its token went
+            Assert.IsType<StoneToken>(Core.tokens[B]);
+            Game.Do("click <-");
+            Assert.False(Core.tokens.ContainsKey(B));
         }
 
         [Fact]

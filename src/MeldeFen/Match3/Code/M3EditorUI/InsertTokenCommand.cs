@@ -12,12 +12,11 @@ namespace MeldeFen.Match3.Code.M3EditorUI {
         public RectPoint _currentPoint;
 
         /// <summary>
-        /// Snapshot taken before any change; with no token at the point it keeps the earlier value.
+        /// Snapshot taken before any change; with no token at the point it is null.
         /// </summary>
         public override void Execute() {
             var oldCopyToken = utils.GetTokenByPoint(_currentPoint);
-            if (oldCopyToken != null)
-                _prevTokenJson = oldCopyToken.ToJson();
+            _prevTokenJson = oldCopyToken != null ? oldCopyToken.ToJson() : null;
             // Any name other than EmptyToken replaces the token; EmptyToken edits the existing one
             // in place.
             isNewToken = !_lastJsonToken.name.Equals("EmptyToken");
@@ -63,11 +62,15 @@ namespace MeldeFen.Match3.Code.M3EditorUI {
             // cleared and reloaded.
             if (isNewToken) {
                 utils.RemoveTokenByPoint(_currentPoint);
-                token = M3Core.Instance.AddByPoint(
-                    _currentPoint,
-                    M3Prefabs.Instance.GetTokenByName(_prevTokenJson.name),
-                    _prevTokenJson.GetColorObj(),
-                    _prevTokenJson.args);
+                if (_prevTokenJson != null)
+                    token = M3Core.Instance.AddByPoint(
+                        _currentPoint,
+                        M3Prefabs.Instance.GetTokenByName(_prevTokenJson.name),
+                        _prevTokenJson.GetColorObj(),
+                        _prevTokenJson.args);
+            }
+            else if (_prevTokenJson == null) {
+                utils.RemoveTokenByPoint(_currentPoint);
             }
             else {
                 token = utils.GetTokenByPoint(_currentPoint);
