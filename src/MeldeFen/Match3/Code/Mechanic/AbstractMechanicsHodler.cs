@@ -54,9 +54,10 @@ namespace MeldeFen.Match3.Code.Mechanic
                 if (mechOfType == null)
                 {
                     mechOfType = MECH.GetByKey(key, this) as IntMechanic.IIntMechanic;
-                    // The result is stored even when the cast gave null, so a key whose module is
-                    // not integer-valued ends up mapped to null.
-                    AddMechanic(key, mechOfType);
+                    // The result is stored only when the cast succeeded, so a key whose module is
+                    // not integer-valued keeps its current entry.
+                    if (mechOfType != null)
+                        AddMechanic(key, mechOfType);
                 }
 
                 if (mechOfType != null)
