@@ -160,6 +160,7 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
             if (IntValue == 0)
                 return;
             
+            dependants.Clear();
             
             for (int i = 0; i <= height; i++)
             {
