@@ -253,7 +253,10 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
             };
             foreach (var point in points)
             {
-                Core.Cells[point].OnPop(_lastTrayTokenPopContext);
+                if (Core.Cells.ContainsKey(point))
+                {
+                    Core.Cells[point].OnPop(_lastTrayTokenPopContext);
+                }
             }
             var visibleCellPoints = Core.Cells.Values
                 .Where(cell => cell.IsVisible)
@@ -286,9 +289,11 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
             // Drops this box and then runs the next queued box, if any.
             sequence.OnComplete(() =>
             {
-                Stack.Pop();
+                var remaining = Stack.Where(b => b != boomBox).Reverse().ToList();
+                Stack.Clear();
+                remaining.ForEach(b => Stack.Push(b));
                 if(Stack.Count > 0){
-                    Stack.Pop().Boom();
+                    Stack.Peek().Boom();
                 }
             });
         }
