@@ -59,7 +59,7 @@ namespace UnityEngine
 
     public partial class Sprite : Object
     {
-        Texture2D texture;
+        public Texture2D texture { get; private set; }
         Rect rect;
         Vector2 pivot;
         float pixelsPerUnit;

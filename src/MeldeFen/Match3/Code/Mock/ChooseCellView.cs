@@ -66,6 +66,11 @@ public class ChooseCellView : MonoBehaviour
             DrawCell(token.Point, texture, textureSize, blockSide, blockColors);
 
         texture.Apply();
+        if (_mySprite != null)
+        {
+            Destroy(_mySprite.texture);
+            Destroy(_mySprite);
+        }
         _mySprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height),
                                   new Vector2(0.5f, 0.5f), 1.0f);
         spriteMask.sprite = _mySprite;
