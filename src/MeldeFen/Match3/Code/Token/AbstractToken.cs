@@ -677,6 +677,13 @@ namespace MeldeFen.Match3.Code.Token
 
 		public void Pop()
 		{
+			var seq = DOTween.Sequence();
+			seq.OnKill(() => {
+				if (_popSeq == seq) {
+					_popSeq = null;
+				}
+			});
+			_popSeq = seq;
 			PlayPopTween(false, transform, Core.simulationDurationPerCell / 7f, null);
 		}
 
