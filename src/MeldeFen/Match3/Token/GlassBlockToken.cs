@@ -109,7 +109,7 @@ namespace MeldeFen.Match3.Token
         /// </summary>
         private void OnMoveCompleted(string source)
         {
-            if (bobberColor == TokenColor.None)
+            if (bobberColor == TokenColor.None || !HasBobber)
             {
                 return;
             }
@@ -202,7 +202,7 @@ namespace MeldeFen.Match3.Token
         /// </summary>
         protected override void OnPop()
         {
-            if (this.bobberColor != TokenColor.None)
+            if (this.bobberColor != TokenColor.None && HasBobber)
             {
                 // Create copy of the bobber sprite and move up. On kill remove it from scene.
                 Transform bobberClone = Core.Pool.Spawn(WaterMechanicNode.Instance.Bobber);
