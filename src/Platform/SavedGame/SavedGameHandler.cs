@@ -119,13 +119,14 @@ namespace Platform.SavedGame
             {
                 DebugMSG("Save opened");
                 // The opened metadata is kept for the next commit; if opening fails, the callback
-                // is not called at all.
+                // still runs so the caller can check the status.
                 _currentSavedGame = game;
                 if (callback != null) callback(game);
             }
             else
             {
                 DebugMSG("Save not opened");
+                if (callback != null) callback(game);
             }
         }
 
