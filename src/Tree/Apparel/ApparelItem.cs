@@ -121,7 +121,7 @@ namespace Tree.Apparel
 
                 // Items not in UnlockedApparels show their price. Items already listed there go
                 // straight to equipping.
-                if (!AbstractLazySingleton<StateHolder>.Instance.Save.UnlockedApparels.Contains(apparel.name))
+                if (data != null && !AbstractLazySingleton<StateHolder>.Instance.Save.UnlockedApparels.Contains(apparel.name))
                 {
                     print("apparel name: " + apparel.name);
                     priceObject.SetActive(true);
