@@ -64,6 +64,7 @@ namespace Tree.Code.Tasks
 			// has been set.
 			if(_changeToTree > -1 && State.StateHolder.Instance.Save.CurrentTree != _changeToTree)
 			{
+				FixButton.OnClick -= Fix;
 				// Copied into a local so the closure keeps this target even if _floorIndex changes
 				// before SetTree calls back.
 				int floorIndex = _floorIndex;
