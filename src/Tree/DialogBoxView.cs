@@ -108,7 +108,7 @@ namespace Tree
                 portraitName = split0[0].TrimStart('>');
 
                 // Strips ">>", the name and the single space after it.
-                pageText = pageText.Remove(0, 2 + portraitName.Length + 1);
+                pageText = pageText.Remove(0, Mathf.Min(pageText.Length, 2 + portraitName.Length + 1));
             }
 
             if (pageText.Contains("*"))
