@@ -10,6 +10,7 @@ namespace Tree
         private TMP_Text m_textMeshPro;
 
         private string _cachedText = string.Empty;
+        private Coroutine _teletypeRoutine;
         private float _seconds = .025f;
         public bool TeletypeDone;
 
@@ -24,7 +25,8 @@ namespace Tree
             // Any change to the text restarts the reveal from zero characters.
             if (!_cachedText.Equals(m_textMeshPro.text))
             {
-                StartCoroutine(RunTeletype());
+                if (_teletypeRoutine != null) StopCoroutine(_teletypeRoutine);
+                _teletypeRoutine = StartCoroutine(RunTeletype());
                 _cachedText = m_textMeshPro.text;
                 TeletypeDone = false;
             }

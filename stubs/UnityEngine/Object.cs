@@ -176,6 +176,7 @@ namespace UnityEngine
             var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
             return Engine.StartCoroutine(this, e);
         }
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.InvokeEntry { owner = this, name = methodName, due = Engine.time + time });
     }
 
