@@ -267,15 +267,32 @@ namespace Tests
             Assert.DoesNotContain("loaded from Resources: Workshop", log.ToString()); // but from the pack
         }
 
-        // With nothing left to do on tree 1 the task list moves the player on to tree 2 by itself.
-        [Fact]
-        public void NothingLeftToDoMovesOnToTheNextTree()
+        // With nothing left to do on a tree the task list moves the player on to the next one by itself, the fourth and
+        // fifth too.
+        [Theory]
+        [InlineData(0)]
+        [InlineData(2)]
+        [InlineData(3)]
+        public void NothingLeftToDoMovesOnToTheNextTree(int tree)
         {
-            Start(Save(metaStars: 0, finished: 9, residents: 9));
-            Assert.Equal(0, Saved.CurrentTree);
+            var save = Save(metaStars: 0, finished: 9, residents: 9);
+            for (var t = 1; t <= tree; t++)
+                save.TreeStates[t.ToString()] = new JsonTreeState
+                {
+                    FloorStates = TreeDescriptors.Trees[t].FLOORS.ToDictionary(floor => floor, floor => Floor(9)),
+                    Blackies = TreeDescriptors.Trees[t].FLOORS.Select(floor => new BlackieInTreeJson { RoomKey = floor }).ToList()
+                };
+            save.CurrentTree = tree;
+            Start(save);
+            if (tree > 0)
+            {
+                Game.Do("click MessageView.Click"); // "New data is available": the tree's pack is downloaded
+                Game.Do("wait 1");
+            }
+            Assert.Equal(tree, Saved.CurrentTree);
             Game.Do("click TreeView/Buttons/Center/TasksButton");
             Game.Do("wait 1");
-            Assert.Equal(1, Saved.CurrentTree);
+            Assert.Equal(tree + 1, Saved.CurrentTree);
         }
 
         // J19: holding the resident opens its menu; an owned outfit is worn at once, glasses likewise; both are saved.

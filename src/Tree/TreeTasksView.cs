@@ -100,7 +100,7 @@ namespace Tree
         if (State.StateHolder.Instance.Save.CurrentTree == 2 && TreeController.IsReadyToStartTree4() && !TreeController.FROM_OTHER_TREE)
           Fader.Instance.FadeIn(() =>
           {
-            State.StateHolder.Instance.Save.CurrentTree = (State.StateHolder.Instance.Save.CurrentTree + 1)%3;
+            State.StateHolder.Instance.Save.CurrentTree = State.StateHolder.Instance.Save.CurrentTree + 1;
             StateHolder.Instance.SaveGame();
           UnityEngine.SceneManagement.SceneManager.LoadScene("TreeScene");
             Fader.Instance.FadeOut();
@@ -109,7 +109,7 @@ namespace Tree
         if (State.StateHolder.Instance.Save.CurrentTree == 3 && TreeController.IsReadyToStartTree5() && !TreeController.FROM_OTHER_TREE)
           Fader.Instance.FadeIn(() =>
           {
-            State.StateHolder.Instance.Save.CurrentTree = (State.StateHolder.Instance.Save.CurrentTree + 1) % 3;
+            State.StateHolder.Instance.Save.CurrentTree = State.StateHolder.Instance.Save.CurrentTree + 1;
             StateHolder.Instance.SaveGame();
   UnityEngine.SceneManagement.SceneManager.LoadScene("TreeScene");
             Fader.Instance.FadeOut();
