@@ -93,14 +93,19 @@ namespace View.Shop
             var tuple = ShopViewHandler.Instance.shopPrizeTuples.FirstOrDefault(candidate => candidate.sku.Equals(shopViewItem.Data.skuId) || candidate.sku.Equals(shopViewItem.Data.key));
             if (tuple != null)
             {
-                products = tuple.products;
-                // Bonus items are added on every Init, so a repeated Init adds them again.
-                foreach (var product in products)
+                // Bonus items are added only when the prize list changes, so a repeated Init does
+                // not add them again.
+                if (products != tuple.products)
                 {
-                    bonusItems.AddOne(product.GetComponent<ShopBonusItem>());
+                    products = tuple.products;
+                    foreach (var product in products)
+                    {
+                        bonusItems.AddOne(product.GetComponent<ShopBonusItem>());
+                    }
                 }
                 
-                if (tuple.iconPrefab != null)
+                // A repeated Init finds the lot sprite already replaced and adds no second icon.
+                if (tuple.iconPrefab != null && lotSprite.gameObject.activeSelf)
                 {
                     lotSprite.gameObject.SetActive(false);
                     // A custom icon replaces the lot sprite at the same local position.
