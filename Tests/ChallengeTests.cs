@@ -1,4 +1,4 @@
-// The challenges (issue 16) through the program as the host builds it: the crown and the wins events of the match-3
+// The challenges through the program as the host builds it: the crown and the wins events of the match-3
 // start view, the mountain event of the title's challenge row; and their rules (when each starts and ends, what a win
 // and a loss do). Each test starts on a save it wrote, with the event's dates already stored; where an event is to
 // start, the remote config's server (remote_config.json in the web folder) has it on, as for the players it is on for.

@@ -1,4 +1,4 @@
-// Content packs (issue 21): the DLC scene queues the packs, downloads them from the host's web folder, checks them
+// Content packs: the DLC scene queues the packs, downloads them from the host's web folder, checks them
 // against the shipped hashes, caches them and goes back to the tree.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// The match-3 level editor (issue 14) through its own start, Editor, as the host builds it: editing with the hot keys
+// The match-3 level editor through its own start, Editor, as the host builds it: editing with the hot keys
 // and the toolbar, undo and redo, and saving a level to the persistent folder and opening it again.
 using System;
 using System.IO;

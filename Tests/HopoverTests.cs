@@ -1,4 +1,4 @@
-// Issue 18: the hop-over level list (packs bought with coins), a hop-over puzzle (moves, undo, walkthrough, stars,
+// The hop-over level list (packs bought with coins), a hop-over puzzle (moves, undo, walkthrough, stars,
 // next level) and the rate-us prompt after a victory; then the rules they rest on.
 using System.Collections.Generic;
 using System.IO;

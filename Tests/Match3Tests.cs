@@ -1,4 +1,4 @@
-// The match-3 level (issue 13) through M3Scene as the host builds it: play to a win, start boosters, pickaxe, out of
+// The match-3 level through M3Scene as the host builds it: play to a win, start boosters, pickaxe, out of
 // moves, pause, lucky box; and the rules these rest on (win, defeat, reverted swaps, lives, loading, pop and refill).
 using System;
 using System.Collections.Generic;

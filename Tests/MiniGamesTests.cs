@@ -1,4 +1,4 @@
-// Issue 19: the three mini-games from their start: 2048 from the title's challenge button to its reward, Packman's grid
+// The three mini-games from their start: 2048 from the title's challenge button to its reward, Packman's grid
 // with its triggers and its grid file, the card game's board, slots and traced paths; then the rules they rest on.
 using System;
 using System.Collections.Generic;

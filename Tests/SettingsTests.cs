@@ -1,4 +1,4 @@
-// Settings and the services around them (issue 20): sound and music, language, cloud save, achievements, reminders,
+// Settings and the services around them: sound and music, language, cloud save, achievements, reminders,
 // sharing, the update reward and the developer tools, run through the program's own scenes.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// The shop, the special offer and lives (issue 15), run through the match-3 start view: the free gift every 4 hours,
+// The shop, the special offer and lives, run through the match-3 start view: the free gift every 4 hours,
 // the coin lot, store purchases (the store stand-in refuses them unpaid unless a test makes the next one pay), the
 // super offer, the lives' clock and cap, rewarded videos and lives bought with coins.
 using System;

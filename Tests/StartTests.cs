@@ -1,4 +1,4 @@
-// The start (issue 10): boot makes and reads back the save; the title shows it; the rules boot rests on.
+// The start: boot makes and reads back the save; the title shows it; the rules boot rests on.
 using System.IO;
 using System.Linq;
 using Assets.MeldeFen.Common.Utils;

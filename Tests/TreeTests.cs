@@ -1,4 +1,4 @@
-// The tree (issue 17): restoring rooms with meta stars, inviting residents, story quests, switching trees, dressing,
+// The tree: restoring rooms with meta stars, inviting residents, story quests, switching trees, dressing,
 // playing with and giving projects to a resident, the intro; and the rules they rest on (prices, cleared floors,
 // the next tree). Each test starts from a save (and dev settings) it writes.
 using System;
@@ -93,7 +93,7 @@ namespace Tests
             Game.Do("wait 3");
         }
 
-        // J14: a new floor's first piece costs one star; fixing it shows the repaired piece and saves both changes.
+        // A new floor's first piece costs one star; fixing it shows the repaired piece and saves both changes.
         [Fact]
         public void FixingAPieceSpendsItsPriceAndSavesIt()
         {
@@ -171,7 +171,7 @@ namespace Tests
             Assert.Equal(2, TreeController.TreesReadyCount);
         }
 
-        // J15: a finished floor without a resident offers an invitation; taking it moves a new resident in.
+        // A finished floor without a resident offers an invitation; taking it moves a new resident in.
         [Fact]
         public void InvitingAResidentMovesThemIntoTheFinishedFloor()
         {
@@ -195,7 +195,7 @@ namespace Tests
             Assert.All(Tasks, t => Assert.NotEqual("Invite a friend to help!", t.FixText.text));
         }
 
-        // J16: the guest room's quest (its objects from Resources, as the dev settings say; its texts from the English terms):
+        // The guest room's quest (its objects from Resources, as the dev settings say; its texts from the English terms):
         // its step costs stars, plays its dialog page by page and advances the quest in the save.
         private static readonly JsonDevSettings QuestsFromResources =
             new JsonDevSettings { loadAssetBundlesFromResources = true };
@@ -245,7 +245,7 @@ namespace Tests
             Assert.Equal("Tidy up the boiler room", Tasks[1].FixText.text); // the next open room's quest instead
         }
 
-        // J17: once tree 1 is repaired its button switches to tree 2, kept in the save; tree 2's rooms come from its pack.
+        // Once tree 1 is repaired its button switches to tree 2, kept in the save; tree 2's rooms come from its pack.
         [Fact]
         public void SwitchButtonMovesToTheNextTreeOnceTheFirstIsRepaired()
         {
@@ -295,7 +295,7 @@ namespace Tests
             Assert.Equal(tree + 1, Saved.CurrentTree);
         }
 
-        // J19: holding the resident opens its menu; an owned outfit is worn at once, glasses likewise; both are saved.
+        // Holding the resident opens its menu; an owned outfit is worn at once, glasses likewise; both are saved.
         [Fact]
         public void DressingAResidentSavesTheOutfitAndGlasses()
         {
@@ -351,7 +351,7 @@ namespace Tests
             Assert.Contains("open_apparels_patch", Saved.Events);
         }
 
-        // J20: a short touch makes the resident jump the way the finger moved (up to 200 px, less the more the finger's
+        // A short touch makes the resident jump the way the finger moved (up to 200 px, less the more the finger's
         // way, read in the squeezed body's space, slants); a jump that would land past 450 px turns back.
         [Fact]
         public void TouchingAResidentMakesItJumpAndTurnAtTheEdge()
@@ -381,7 +381,7 @@ namespace Tests
             Assert.False(Shows("TreeView/TreeArea/Content/Floor(Clone)/Trunk/Hole/Basement/Blackie/ProfileButton"));
         }
 
-        // J36: the first start shows the intro's pages; after the last the resident greets and points at the play button.
+        // The first start shows the intro's pages; after the last the resident greets and points at the play button.
         [Fact]
         public void FirstStartShowsTheIntroThenPointsAtPlay()
         {

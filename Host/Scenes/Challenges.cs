@@ -1,4 +1,4 @@
-// The challenges (issue 16): the crown and the wins events of the match-3 start view and the mountain event of the
+// The challenges: the crown and the wins events of the match-3 start view and the mountain event of the
 // title's challenge row. Each is a Resources prefab named like its class, which AbstractResourceSingleton instantiates
 // on first use; the scenes that reach one call Register (TreeScene) or AddToM3Scene (M3Scene).
 using System;

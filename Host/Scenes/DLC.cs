@@ -1,4 +1,4 @@
-// DLC, the content packs' download screen (issue 21), reached from TreeView.ShowNewDataMessage: DLCBehaviour lists the
+// DLC, the content packs' download screen, reached from TreeView.ShowNewDataMessage: DLCBehaviour lists the
 // known packs and hands the queue to WebRequestBehaviour, which shows the progress and goes back to the tree.
 // The packs come from Host/web (built into zip files by Host.csproj); RegisterPacks makes the prefabs they hold.
 using System;

@@ -1,4 +1,4 @@
-// Dev, the developer screen reached from the settings' DevTestButton (issue 20): DevView adds its buttons in Start.
+// Dev, the developer screen reached from the settings' DevTestButton: DevView adds its buttons in Start.
 using Assets.Scripts.View;
 using Tree.Dev;
 using UnityEngine;

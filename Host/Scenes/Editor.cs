@@ -1,4 +1,4 @@
-// Editor, the match-3 level editor's own scene (issue 14): M3Launcher wires the board to M3UIController, whose toolbar,
+// Editor, the match-3 level editor's own scene: M3Launcher wires the board to M3UIController, whose toolbar,
 // buttons and the core's hot keys edit the level; the only start where Application.isEditor is true (Program.Start).
 using Assets.MeldeFen.Match3;
 using MeldeFen.Match3.Code;

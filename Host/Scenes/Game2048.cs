@@ -1,4 +1,4 @@
-// Scene "2048", the tile-merging mini-game (issue 19): Grid2048's 4x4 board swiped on the background, the rules view,
+// Scene "2048", the tile-merging mini-game: Grid2048's 4x4 board swiped on the background, the rules view,
 // the moves, the reward track and the message view for game over; and the title's launcher button (AddLauncher).
 using _2048;
 using Assets.Scripts.View;

@@ -1,4 +1,4 @@
-// HopoverLevelsScene: the hop-over level list (issue 18). Pages of 20 levels in a paged scroll area; the top (1-8)
+// HopoverLevelsScene: the hop-over level list. Pages of 20 levels in a paged scroll area; the top (1-8)
 // and bottom (9-20) part of each pack are bought with coins; past the last pack a page offers the other game and rating.
 using System.Linq;
 using Assets.Scripts;
@@ -56,7 +56,7 @@ namespace Host.Scenes
             handler.crownPrefab = Driver.Prefab("Hopover/Crown").GetComponent<tk2dSprite>();
             ViewBuilder.Fill(handler);
 
-            Shop.Add(); // the shop and the special offer (issue 15)
+            Shop.Add(); // the shop and the special offer
             ViewBuilder.View<MessageViewHandler>(typeof(MessageView), false);
             Emitter();
         }

@@ -1,4 +1,4 @@
-// HopoverScene: a hop-over puzzle (issue 18). InputController is the board's root (it builds the cells and pieces
+// HopoverScene: a hop-over puzzle. InputController is the board's root (it builds the cells and pieces
 // from Prefabs and the level's file); the board view holds the pause, walkthrough and undo buttons; the victory,
 // one-more (buy a walkthrough step), pause, rate-us, shop and message views are popups over it.
 using System.Collections.Generic;
@@ -36,7 +36,7 @@ namespace Host.Scenes
             Victory();
             ViewBuilder.View<OneMoreViewHandler>(typeof(OneMoreView), false);
             ViewBuilder.View<RateUsViewHandler>(typeof(RateUsView), false);
-            Shop.Add(); // the shop and the special offer (issue 15)
+            Shop.Add(); // the shop and the special offer
             ViewBuilder.View<MessageViewHandler>(typeof(MessageView), false);
             HopoverLevelsScene.Emitter();
         }

@@ -1,4 +1,4 @@
-// LandscapeTest, opened from the Dev screen (issue 20): LandscapeView turns the screen to landscape until Back.
+// LandscapeTest, opened from the Dev screen: LandscapeView turns the screen to landscape until Back.
 using Tree.Dev;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// M3Scene, the match-3 level (issue 13): the board view opens the start view, Play starts the board; the popups
+// M3Scene, the match-3 level: the board view opens the start view, Play starts the board; the popups
 // around a level (victory, pause, out of moves, try again, pickaxe, boosters, lucky box) are built closed.
 using System;
 using System.Collections.Generic;
@@ -61,7 +61,7 @@ namespace Host.Scenes
             ViewBuilder.View<BoardResourcesViewHandler>(typeof(BoardResourcesView), false);
             ViewBuilder.View<MessageViewHandler>(typeof(MessageView), false);
             ViewBuilder.View<RateUsViewHandler>(typeof(RateUsView), false); // asked after every 17th level's win
-            Shop.Add(start.transform.Find("BottomRight/ShopButton")); // the shop, its button and the special offer (issue 15)
+            Shop.Add(start.transform.Find("BottomRight/ShopButton")); // the shop, its button and the special offer
 
             var pause = ViewBuilder.View<PauseViewHandler>(typeof(PauseView), false);
             Paths(pause.transform, "BlackBG", "UpperLeft/ResumeButton");

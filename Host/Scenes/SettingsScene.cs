@@ -1,4 +1,4 @@
-// SettingsScene, from the tree's settings button (issue 20): the settings view with its language list, the cloud-save
+// SettingsScene, from the tree's settings button: the settings view with its language list, the cloud-save
 // loading spinner and the message popup. SettingsViewHandler opens itself in Start.
 using Assets.Scripts.View;
 using Assets.TK2DEasyBinding.Bindings;

@@ -1,4 +1,4 @@
-// The shop and the special offer (issue 15), built closed into the scenes whose views open them or take a purchase's
+// The shop and the special offer, built closed into the scenes whose views open them or take a purchase's
 // credit (StateHolder.OnPurchaseDone reaches both): the tree (a shortfall's message opens the shop) and the match-3 level.
 using System;
 using System.Collections.Generic;

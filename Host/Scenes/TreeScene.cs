@@ -1,4 +1,4 @@
-// TreeScene, the game's first scene: the title view (issue 10) over the tree (issue 17). StateHolder makes itself on
+// TreeScene, the game's first scene: the title view over the tree. StateHolder makes itself on
 // first use.
 using System;
 using System.Collections.Generic;
@@ -36,7 +36,7 @@ namespace Host.Scenes
             camera.AddComponent<Camera>();
             new GameObject("tk2dUIManager").AddComponent<tk2dUIManager>();
 
-            BuildTree(camera); // the tree (issue 17): TreeView, its floors and their views
+            BuildTree(camera); // the tree: TreeView, its floors and their views
 
             // The Hopover button is the Play key's object: shown once a level is completed.
             ViewBuilder.View<TitleViewHandler>(typeof(TitleVM), true, same: new[] { ("HopoverPlayButton", "Play") });
@@ -44,12 +44,12 @@ namespace Host.Scenes
             ViewBuilder.View<MessageViewHandler>(typeof(MessageView), false);
             ViewBuilder.View<LoadingViewHandler>(typeof(LoadingView), false); // the cloud-save sign-in's spinner
             HopoverLevelsScene.Emitter(); // the update reward's hint flies from the emitter
-            Shop.Add(); // the shop (a shortfall's message opens it) and the special offer (issue 15)
+            Shop.Add(); // the shop (a shortfall's message opens it) and the special offer
             Game2048.AddLauncher(); // the 2048 button in the title's challenge row, when its rules hold
             Challenges.Register(); // the mountain event's button in the same row, while it runs
         }
 
-        // ---- The tree (issue 17) ----
+        // ---- The tree ----
         // TreeView over the tree's scroll area. TreeController builds the floors of Tree.TreeDescriptors in its content;
         // their rooms load their Good and Bad layers from the room nodes (tree 1's are Resources prefabs named like their
         // classes, the quest nodes too; trees 2-5's come from their packs). Around it: the resident (Blackies[0]), the task list and quest dialog, the fix, clock,

@@ -1,4 +1,4 @@
-// VictoryTest, the victory view's test scene (TestVictory, issue 20): its button opens the victory view with a
+// VictoryTest, the victory view's test scene (TestVictory): its button opens the victory view with a
 // behaviour that does nothing, so the view's own ending (the save and the cloud save) runs alone.
 using System.Linq;
 using Assets.Scripts.View;

@@ -1,4 +1,4 @@
-// Scene "_1ROYALBLAST", the card mini-game (issue 19): GridBuilder's 9x9 board over the screen-wide input, four card
+// Scene "_1ROYALBLAST", the card mini-game: GridBuilder's 9x9 board over the screen-wide input, four card
 // slots below it. Tap a slot, then the board, to place that card there; tap the board with no slot picked to trace a
 // path from there to the top-right corner around the cells earlier paths went through.
 using _1ROYALBLAST;

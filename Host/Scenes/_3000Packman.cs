@@ -1,4 +1,4 @@
-// Scene "_3000Packman", the Packman mini-game's grid editor (issue 19): Grid3000's 10x10 cells, hidden until shown, with
+// Scene "_3000Packman", the Packman mini-game's grid editor: Grid3000's 10x10 cells, hidden until shown, with
 // the Packman token, moved by swipes; a click selects a cell, then Delete shows or hides it and 1-4 put a needle, fly,
 // coin or corner in it; S saves the grid to grid3000.json, L loads it again. Packman's trigger meets the mechanics'
 // colliders (the screen-wide input sits on its own layer, which only the UI camera hits).
