@@ -182,7 +182,7 @@ public class M3UIController : Singleton<M3UIController>, IM3UIController
 		{
 			result = FileUtils_M3Core.LoadAndDeserialize<T>(fileName);
 		}
-		if ((object)result == null)
+		if (result == null)
 		{
 			result = FileUtils_M3Core.LoadAndDeserializeFromAsset<T>(Resources.Load<TextAsset>(fileName.Replace(".json", string.Empty)));
 		}

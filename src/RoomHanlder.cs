@@ -124,7 +124,7 @@ public class RoomHanlder : MonoBehaviour
             BadRoot.parent.SetLocalXYZ(0, 0, -0.15f);
             // Keys are sprite names such as "3_Bad" or "3_Bad_2". ToDictionary throws if two
             // sprites in the layer share a name.
-            _badDict = ((Component)BadRoot).GetComponentsInChildren<tk2dSprite>()
+            _badDict = BadRoot.GetComponentsInChildren<tk2dSprite>()
                 .ToDictionary(sprite => sprite.CurrentSprite.name);
         }
         if (isGoodLayerNeeded && _goodDict == null)
@@ -132,7 +132,7 @@ public class RoomHanlder : MonoBehaviour
             var instance = CurrentTree.__FLOORS[floorKey].getGoodInstance();
             GoodRoot = Instantiate(instance, transform).Find("Objects");
             GoodRoot.parent.SetLocalXYZ(0, 0, -0.1f);
-            _goodDict = ((Component)GoodRoot).GetComponentsInChildren<tk2dSprite>()
+            _goodDict = GoodRoot.GetComponentsInChildren<tk2dSprite>()
                 .ToDictionary(sprite => sprite.CurrentSprite.name);
 
         }
@@ -279,7 +279,7 @@ public class RoomHanlder : MonoBehaviour
     public float GetCompletePercent()
     {
         var values = GetCompleteValues();
-        return (float)values[0] / (float)values[1];
+        return (float)values[0] / values[1];
     }
 
     /// <summary>

@@ -23,7 +23,7 @@ namespace Platform
                 if (_inst != null) return _inst;
 
 
-                _inst = Application.isEditor ? (AbstractPlatform)new WinEditorPlatform() : new AndroidPlatform();
+                _inst = Application.isEditor ? new WinEditorPlatform() : new AndroidPlatform();
 
                 return _inst;
             }

@@ -59,7 +59,7 @@ namespace Tree
       // The counter icon is created once and reused on later opens.
       if (_blkCounterIcon == null)
       {
-        var newBlk = (BlackieInTreeController)Instantiate(Singleton<TreeView>.Instance.Blackie, BlackiesCounter, true);
+        var newBlk = Instantiate(Singleton<TreeView>.Instance.Blackie, BlackiesCounter, true);
         newBlk.HideUI();
         newBlk.transform.ResetLocal();
         newBlk.Cat.ResetPupils(Vector3.back);

@@ -168,7 +168,7 @@ namespace Assets.Scripts
             var pinIndex = !InputController.save.solutionOnLevels.ContainsKey(AbstractLazySingleton<Settings>.Instance.GetLevelName()) ? 0 : InputController.save.solutionOnLevels[AbstractLazySingleton<Settings>.Instance.GetLevelName()];
             for (int i = 0; i < pinsCount; ++i)
             {
-                tk2dSprite pinSprite = GameObject.Instantiate(Singleton<Prefabs>.Instance.solutionPin) as tk2dSprite;
+                tk2dSprite pinSprite = GameObject.Instantiate(Singleton<Prefabs>.Instance.solutionPin);
                 pinSprite.transform.parent = tr;
                 // Pins sit on a circle of radius 150 starting at 225 degrees and stepping 20
                 // degrees each, e.g. pin 0 at 225, pin 3 at 285; past 18 pins the ring wraps onto
@@ -246,13 +246,13 @@ namespace Assets.Scripts
             tk2dBaseSprite[] sprites = win.GetComponentsInChildren<tk2dBaseSprite>(); 
             foreach (var sprite in sprites)
             {
-                Fade((ISpriteCollectionForceBuild)sprite, endValue, 0, 0);
+                Fade(sprite, endValue, 0, 0);
             }
 
             tk2dTextMesh[] tmprs = win.GetComponentsInChildren<tk2dTextMesh>(); 
             foreach (var tmpr in tmprs)
             {
-                Fade((ISpriteCollectionForceBuild)tmpr, endValue, 0, 0);
+                Fade(tmpr, endValue, 0, 0);
             }
         }
         

@@ -376,7 +376,7 @@ namespace Assets.Scripts.LevelsView
 			}
 			string translation = State.StateHolder.GetTranslation(Constants.PackNames[c.currentPageCenter]);
 			string newText = (string.IsNullOrEmpty(translation) ? string.Empty : (c.currentPageCenter + 1 + ". " + translation));
-			Assets.TK2DEasyBinding.Core.EasySingleton<Assets.TK2DEasyBinding.Core.EasyBinding>.Instance.SetText((System.Linq.Expressions.Expression<Func<object>>)(() => Scripts.View.LevelsView.PackName), newText);
+			Assets.TK2DEasyBinding.Core.EasySingleton<Assets.TK2DEasyBinding.Core.EasyBinding>.Instance.SetText(() => Scripts.View.LevelsView.PackName, newText);
 			Transform background = transform.Find("Sprite0");
 			if (curPage != prevPage)
 			{

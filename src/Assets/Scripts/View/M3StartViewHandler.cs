@@ -167,7 +167,7 @@ namespace Assets.Scripts.View
                 if (!Application.isEditor) {
                     // Difficulty is the share of failed attempts in thousandths. For example, 1
                     // attempt gives 0 and 4 attempts give 3000/4 = 750.
-                    var d = (long)((float)((attempts - 1) * 1000) / (float)attempts);
+                    var d = (long)((float)((attempts - 1) * 1000) / attempts);
                     string category = "Balance";
                     // Pads the level number to five digits, so 42 becomes "00042" and labels sort
                     // in order.

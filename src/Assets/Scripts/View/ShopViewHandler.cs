@@ -179,7 +179,7 @@ namespace Assets.Scripts.View {
         private bool ENABLE_2_PAGES_SHOP = false;
         public void Open(bool closeWhenDone = false, bool showAdsWhenClose = false) { // also serves Open(), as LevelsViewHandler calls it
             ENABLE_2_PAGES_SHOP = true;
-            _shopViewBehaviour = SceneManager.GetActiveScene().name.Equals("HopoverScene") ? new HopoverShopViewBehaviour() : new LevelsShopViewBehaviour() as IShopViewBehaviour;
+            _shopViewBehaviour = SceneManager.GetActiveScene().name.Equals("HopoverScene") ? new HopoverShopViewBehaviour() : new LevelsShopViewBehaviour();
             AdMob.Instance.HideBanner();
             _closeWhenDone = closeWhenDone;
             _showAdsWhenClose = showAdsWhenClose;

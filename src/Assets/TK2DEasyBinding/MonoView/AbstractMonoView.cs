@@ -41,7 +41,7 @@ namespace MeldeFen.TK2DEasyBinding.MonoView
             var prefab = Resources.Load(typeof(T).Name) as GameObject;
             if (prefab == null)
                 return null;
-            var view = (GameObject)Instantiate(prefab);
+            var view = Instantiate(prefab);
             view.name = "[" + typeof(T).Name + "]*mono";
             return view.GetComponent<T>();
         }

@@ -425,7 +425,7 @@ namespace Assets.Scripts.Json {
 
     public TokenColor? GetColorObj() {
       // For example, 2 becomes (TokenColor)2, and -1 becomes null.
-      return color < 0 ? default(TokenColor?) : (TokenColor?) (TokenColor) color;
+      return color < 0 ? default(TokenColor?) : (TokenColor) color;
     }
 
     public bool CanBeInsertedHere(CellController currentCell) {

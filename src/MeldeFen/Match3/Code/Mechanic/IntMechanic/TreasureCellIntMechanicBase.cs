@@ -160,7 +160,7 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
         public OrderedSet<RectPoint> GetTreasurePoints()
         {
             RectPoint dir = GetTreasureDirection();
-            RectPoint subPerpDir = (RectPoint) dir.Rotate270();
+            RectPoint subPerpDir = dir.Rotate270();
 
             OrderedSet<RectPoint> points = new OrderedSet<RectPoint>();
 
