@@ -333,8 +333,7 @@ namespace _3000Packman
 
 		public static string GetPuzzlesPersistentDataPath()
 		{
-			var a = Application.persistentDataPath;
-			return a;
+			return Application.persistentDataPath;
 		}
 
 		/// <summary>

@@ -503,8 +503,7 @@ namespace Assets.Scripts.View {
 
 
                 // The free bundle comes back 4 hours after the last claim.
-                var endDateState = StateHolder.Instance.Save.lastFreeDate.AddHours(4);
-                var end = endDateState;
+                var end = StateHolder.Instance.Save.lastFreeDate.AddHours(4);
                 var timeSpan1 = (end - DateTime.UtcNow).TotalSeconds;
                 if ((_freeTimerTextMesh != null) && _freeTimerTextMesh.isActiveAndEnabled) {
                     // Under one second left counts as elapsed, which enables the free item and

@@ -997,8 +997,7 @@ namespace MeldeFen.Match3.Code
             while (cell != null)
             {
                 Core.RemoveByPoint(cell.Point);
-                var tmp = cell.RightCell;
-                cell = tmp;
+                cell = cell.RightCell;
             }
             // Rows above the removed one move one step south, working from the lowest row upward.
             // Each destination row has already been emptied when its upper neighbour moves into
@@ -1024,8 +1023,7 @@ namespace MeldeFen.Match3.Code
             while (cell != null)
             {
                 Core.RemoveByPoint(cell.Point);
-                var tmp = cell.UpperCell;
-                cell = tmp;
+                cell = cell.UpperCell;
             }
             // Columns right of the removed one move one step west, working left to right. Each
             // destination column has been vacated before its right neighbour moves into it.
