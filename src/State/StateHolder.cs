@@ -281,39 +281,39 @@ namespace State
             if (Save != null && Save.lives < 5)
             {
                 Save.ClampLastSpentLifeDate();
-                var nextLifeLimit = Save.lastSpentLifeDate.AddSeconds(5 * 60 * 5);
+                var nextLifeLimit = Save.lastSpentLifeDate.AddSeconds(Constants.FreeLifeEverySeconds);
                 var oldLives = Save.lives;
                 // Catches up on lives earned while the app was away, one step per interval of
-                // 5*60*5 = 1500 s (25 min). Example: 2 lives, last spent 80 min ago; the loop adds
-                // 3 lives and moves the date forward 3 * 25 min, stopping at 5.
+                // FreeLifeEverySeconds = 1500 s (25 min). Example: 2 lives, last spent 80 min ago;
+                // the loop adds 3 lives and moves the date forward 3 * 25 min, stopping at 5.
                 while (nextLifeLimit < DateTime.UtcNow)
                 {
                     // The date only advances while below 5. Once full, the date stays put so the
                     // next spend starts from a date near the present.
                     if (Save.lives < 5)
-                        Save.lastSpentLifeDate = Save.lastSpentLifeDate.AddSeconds(5 * 60 * 5);
+                        Save.lastSpentLifeDate = Save.lastSpentLifeDate.AddSeconds(Constants.FreeLifeEverySeconds);
                     Save.lives = Mathf.Clamp(Save.lives + 1, 0, 5);
                     // Once full, the limit is pushed a minute past now so the loop ends; otherwise
                     // it points to the next 25-minute step.
-                    nextLifeLimit = Save.lives >= 5 ? DateTime.UtcNow.AddMinutes(1) : Save.lastSpentLifeDate.AddSeconds(5 * 60 * 5);
+                    nextLifeLimit = Save.lives >= 5 ? DateTime.UtcNow.AddMinutes(1) : Save.lastSpentLifeDate.AddSeconds(Constants.FreeLifeEverySeconds);
                 }
                 dirty = oldLives != Save.lives;
             }
 
             var challenge = Save?.CurrentChallenge3;
             // Challenge lives refill only while the challenge is running, and they use their own
-            // slower step of 7*60*5 = 2100 s (35 min).
+            // slower step of FreeLifeEverySecondsMountain = 2100 s (35 min).
             if (Save != null && challenge != null && challenge.TillDate > DateTime.UtcNow) // it may happen before original challenge restore lives
             {
                 challenge.ClampLastSpentLifeDate();
-                var nextLifeLimit = challenge.lastSpentLifeDate.AddSeconds(7 * 60 * 5);
+                var nextLifeLimit = challenge.lastSpentLifeDate.AddSeconds(Constants.FreeLifeEverySecondsMountain);
                 var oldLives = challenge.lives;
                 while (nextLifeLimit < DateTime.UtcNow)
                 {
                     if (challenge.lives < 5)
-                        challenge.lastSpentLifeDate = challenge.lastSpentLifeDate.AddSeconds(7 * 60 * 5);
+                        challenge.lastSpentLifeDate = challenge.lastSpentLifeDate.AddSeconds(Constants.FreeLifeEverySecondsMountain);
                     challenge.lives = Mathf.Clamp(challenge.lives + 1, 0, 5);
-                    nextLifeLimit = challenge.lives >= 5 ? DateTime.UtcNow.AddMinutes(1) : challenge.lastSpentLifeDate.AddSeconds(7 * 60 * 5);
+                    nextLifeLimit = challenge.lives >= 5 ? DateTime.UtcNow.AddMinutes(1) : challenge.lastSpentLifeDate.AddSeconds(Constants.FreeLifeEverySecondsMountain);
                 }
                 // Any change to main or challenge lives is enough to save and reschedule
                 // notifications.
@@ -331,7 +331,7 @@ namespace State
             // Time until full is counted from the last spent date plus one 1500 s step for each
             // missing life. Example: 3 lives gives 2 * 1500 = 3000 s after that date. The result
             // can be negative.
-            var nextLifeLimit = Save.lastSpentLifeDate.AddSeconds(5 * 60 * 5 * (5 - Save.lives));
+            var nextLifeLimit = Save.lastSpentLifeDate.AddSeconds(Constants.FreeLifeEverySeconds * (5 - Save.lives));
             return (int)((nextLifeLimit - DateTime.UtcNow).TotalSeconds);
         }
 

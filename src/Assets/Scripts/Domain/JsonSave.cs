@@ -222,7 +222,7 @@ namespace Assets.Scripts.Domain
         /// </summary>
         public bool IsFreeAvailable()
         {
-            var nextDate = lastFreeDate.AddHours(4);
+            var nextDate = lastFreeDate.AddHours(Constants.FreeHintEveryHour);
             var diff = nextDate - DateTime.UtcNow;
             var time = diff.TotalSeconds;
             return time <= 0;
@@ -236,7 +236,7 @@ namespace Assets.Scripts.Domain
         
         public bool IsSyncAvailable()
         {
-            int s = SecondsTill(lastSyncDate, 4);
+            int s = SecondsTill(lastSyncDate, Constants.FreeSyncEveryHour);
             return s <= 0;
         }
 
@@ -246,7 +246,7 @@ namespace Assets.Scripts.Domain
         /// </summary>
         public int SecondsTillDLS()
         {
-            var nextDate = lastDLSDate.AddHours(24);
+            var nextDate = lastDLSDate.AddHours(Constants.FreeDLSEveryHour);
             var diff = nextDate - DateTime.UtcNow;
             return (int) diff.TotalSeconds;
         }
@@ -268,7 +268,7 @@ namespace Assets.Scripts.Domain
         /// </summary>
         public int SecondsTillWeMissU()
         {
-            var nextDate = DateTime.UtcNow.AddHours(120);
+            var nextDate = DateTime.UtcNow.AddHours(Constants.WeMissYouEveryHours);
             var diff = nextDate - DateTime.UtcNow;
             return (int) diff.TotalSeconds;
         }

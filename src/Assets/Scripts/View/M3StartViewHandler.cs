@@ -638,7 +638,7 @@ namespace Assets.Scripts.View
 
 			// The next life comes 25 minutes after the last spend: lastSpentLifeDate plus 1500
 			// seconds.
-			DateTime date = save.lives >= 5 ? DateTime.UtcNow.AddMinutes(1) : save.lastSpentLifeDate.AddSeconds(25 * 60);
+			DateTime date = save.lives >= 5 ? DateTime.UtcNow.AddMinutes(1) : save.lastSpentLifeDate.AddSeconds(Constants.FreeLifeEverySeconds);
 			double seconds = (date - DateTime.UtcNow).TotalSeconds;
 
 			SetLivesTimeText( TimeFormat.Format( (int) seconds ) );

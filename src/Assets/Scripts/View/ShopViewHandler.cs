@@ -503,7 +503,7 @@ namespace Assets.Scripts.View {
 
 
                 // The free bundle comes back 4 hours after the last claim.
-                var end = StateHolder.Instance.Save.lastFreeDate.AddHours(4);
+                var end = StateHolder.Instance.Save.lastFreeDate.AddHours(Constants.FreeHintEveryHour);
                 var timeSpan1 = (end - DateTime.UtcNow).TotalSeconds;
                 if ((_freeTimerTextMesh != null) && _freeTimerTextMesh.isActiveAndEnabled) {
                     // Under one second left counts as elapsed, which enables the free item and
