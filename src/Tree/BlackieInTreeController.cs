@@ -147,7 +147,7 @@ public class BlackieInTreeController : MonoBehaviour {
         print("hello");
         HideUI();
         StartRain();
-        AbstractLazySingleton<StateHolder>.Instance.Save.last2048Date = DateTime.UtcNow.AddDays(-3);
+        AbstractLazySingleton<StateHolder>.Instance.Save.last2048Date = DateTime.UtcNow.AddDays(-Constants.Mini2048EveryDays);
         SendMessage("Drop");
     }
 

@@ -32,7 +32,7 @@ namespace _2048 {
             // Unlocks after at least 3 days since the last launch, when puzzle level is above 15
             // and the remote flag is on.
             double daysPassed = (DateTime.UtcNow - AbstractLazySingleton<StateHolder>.Instance.Save.last2048Date).TotalDays;
-            bool isCooldownPassed = daysPassed >= 3;
+            bool isCooldownPassed = daysPassed >= Constants.Mini2048EveryDays;
             int level = AbstractLazySingleton<StateHolder>.Instance.Save.currentM3Puzzle;
             bool is2048OpenedByLevel = level > 15;
             bool isRemoteValueEnabled =

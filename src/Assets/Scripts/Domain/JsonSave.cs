@@ -24,7 +24,7 @@ namespace Assets.Scripts.Domain
         
         //jsonized BEGIN
         //slot1
-        public int hints = 15;
+        public int hints = Constants.InitHints;
         public int pickaxes = 5;
         public int lives = 5;
         public int coins;
@@ -41,7 +41,7 @@ namespace Assets.Scripts.Domain
         /// </summary>
         public DateTime lastCrownChallengeDate = DateTime.UtcNow.AddDays(10);
         public DateTime lastLevelsChallengeDate = DateTime.UtcNow.AddDays(-10);
-        public DateTime lastMountainChallengeDate = DateTime.UtcNow.AddDays(-14);
+        public DateTime lastMountainChallengeDate = DateTime.UtcNow.AddDays(-Constants.MountainChallengeEveryDays);
         //slot 3
         public int piggyBankValue;
         public int bunldeVersionCode;
