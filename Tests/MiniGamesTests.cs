@@ -136,6 +136,21 @@ namespace Tests
             Assert.Equal(10 + reward, StateHolder.Instance.Save.hints);
         }
 
+        // A step whose reward is coins pays coins: leaving before any merge pays the second step's.
+        [Fact]
+        public void ACoinStepPaysCoinsNotHints()
+        {
+            var folder = Game.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "save.json"), "{\"hints\": 10, \"Version\": 2, \"Events\": [\"google_auth_ask\"]}");
+            Game.Start("2048", folder);
+            Object.FindObjectOfType<ViewHandler2048>().rewards[1] = new Reward2048Object { type = RewardType.Coins, amount = 5 };
+            Game.Do("click View2048/closeButton");
+            Game.Do("click MessageView/Click");
+            Game.Do("wait 3");
+            Assert.Equal(5, StateHolder.Instance.Save.coins);
+            Assert.Equal(10, StateHolder.Instance.Save.hints);
+        }
+
         // ---- Packman ----
 
         // A folder whose grid3000.json shows the given cells ("x,y" or "x,y:Mechanic").

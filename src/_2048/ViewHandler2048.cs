@@ -111,9 +111,16 @@ namespace _2048
             var amount = reward.amount;
             var type = reward.type.ToString();
 
-            // Hints are added and saved before the emit animation, so the grant is stored before
-            // the scene load in its callback.
-            AbstractLazySingleton<StateHolder>.Instance.Save.AddHints(amount);
+            // The reward is added and saved before the emit animation, so the grant is stored
+            // before the scene load in its callback.
+            if (reward.type == RewardType.Coins)
+            {
+                AbstractLazySingleton<StateHolder>.Instance.Save.coins += amount;
+            }
+            else
+            {
+                AbstractLazySingleton<StateHolder>.Instance.Save.AddHints(amount);
+            }
             AbstractLazySingleton<StateHolder>.Instance.SaveGame();
 
             GATracker.Instance.LogEvent("MiniGame", "2048", AbstractLazySingleton<StateHolder>.Instance.Save.GetLevelLabel(), ProgressionItem.HighestValue);
