@@ -49,6 +49,22 @@ namespace Tests
             Assert.DoesNotContain("DiggerBoardView", Game.Shown());
         }
 
+        // Past the last level the play button says new levels are coming; once, however often the title was opened.
+        [Fact]
+        public void PastTheLastLevelPlaySaysNewLevelsAreComingOnce()
+        {
+            var folder = Game.NewFolder();
+            WriteSaveFile(folder, new JsonSave { currentM3Puzzle = 61, bunldeVersionCode = 1, Version = 7, Events = { "google_auth_ask" } });
+            Game.Start("TreeScene", folder);
+            Game.Do("click TitleVM.PlayDigger");
+            Game.Do("click DiggerBoardView.Back");
+            Game.Do("click TitleView/M3PlayButton");
+            Assert.Contains("MessageView/Text \"New levels are coming soon!\"", Game.Shown());
+            Game.Do("click MessageView/Click");
+            Game.Do("wait 1");
+            Assert.DoesNotContain(Game.Shown(), l => l.StartsWith("MessageView"));
+        }
+
         [Fact]
         public void BackupWinsOnlyWithAHigherVersionAndAMissingSaveIsMadeNew()
         {

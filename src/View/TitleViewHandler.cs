@@ -65,6 +65,7 @@ namespace View {
 
             // The Hopover button is shown only once at least one level is completed.
             HopoverPlayButton.gameObject.SetActive(save.completed.Count > 0);
+            M3PlayButton.OnClick -= PlayM3;
             M3PlayButton.OnClick += PlayM3;
             
             UptadeTexts();
